@@ -13,7 +13,7 @@ namespace CALLAZA.BANKA
 	/// VERZE DOPLNKU:            9.1.4.630
 	/// VERZE TETO TRIDY:         9.1.4.630
 	/// </summary>
-	public class CALLAZA_Bussiness : Base.Bussiness.CALLAZA_Bussiness
+	public partial class CALLAZA_Bussiness : Base.Bussiness.CALLAZA_Bussiness
 	{
 		#region Deklarace promennych
 		// PRIVATE

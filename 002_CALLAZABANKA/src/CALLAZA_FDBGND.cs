@@ -1,1 +1,9 @@
-namespace X{}
+namespace CALLAZA.BANKA
+{
+	/// <summary>
+	/// Background job of the business layer (CALLAZA_Bussiness.CALLAZA_p_FDBGND)
+	/// </summary>
+	public class CALLAZA_FDBGND
+	{
+	}
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Xml;
+using CALLAZA.Base.StoredProcs;
+
+namespace CALLAZA.Base.Bussiness
+{
+	/// <summary>
+	/// Business layer shared by the add-ons: SQL, templates, numbers, dates and texts
+	/// </summary>
+	public class CALLAZA_Bussiness
+	{
+		#region Deklarace promennych
+		private CALLAZA.Base.AddOn.CALLAZA_AddOn callaza_i_clsAddOn = null;
+		private static readonly Dictionary<string, XmlDocument> callaza_i_dicSqlFiles = new Dictionary<string, XmlDocument>();
+		#endregion
+
+		#region Konstruktor
+		/// <summary>
+		/// Konstruktor objektu
+		/// </summary>
+		public CALLAZA_Bussiness(CALLAZA.Base.AddOn.CALLAZA_AddOn callaza_a_clsAddOn)
+		{
+			callaza_i_clsAddOn = callaza_a_clsAddOn;
+		}
+		#endregion
+
+		#region Property
+		/// <summary>UI API application</summary>
+		public SAPbouiCOM.Application CALLAZA_p_SboApplication { get { return callaza_i_clsAddOn.CALLAZA_p_SboApplication; } }
+		/// <summary>DI API company</summary>
+		public SAPbobsCOM.Company CALLAZA_p_SboCompany { get { return callaza_i_clsAddOn.CALLAZA_p_SboCompany; } }
+		#endregion
+
+		#region SQL
+		/// <summary>
+		/// Entry "number" of an SQL templates file (Selects/Select[@number]); "" when the file holds no such entry
+		/// </summary>
+		public string CALLAZA_m_GetSelectFromXml(string callaza_a_sFilePath, int callaza_a_iNumber)
+		{
+			XmlDocument callaza_l_xmlDoc;
+			lock (callaza_i_dicSqlFiles)
+			{
+				if (!callaza_i_dicSqlFiles.TryGetValue(callaza_a_sFilePath, out callaza_l_xmlDoc))
+				{
+					callaza_l_xmlDoc = new XmlDocument();
+					callaza_l_xmlDoc.Load(callaza_a_sFilePath);
+					callaza_i_dicSqlFiles[callaza_a_sFilePath] = callaza_l_xmlDoc;
+				}
+			}
+			XmlNode callaza_l_xmlSelect = callaza_l_xmlDoc.SelectSingleNode("/Selects/Select[@number='" + callaza_a_iNumber + "']");
+			return callaza_l_xmlSelect == null ? "" : callaza_l_xmlSelect.InnerText.Trim();
+		}
+
+		/// <summary>
+		/// Runs a query on the company database and leaves its recordset at the first row
+		/// </summary>
+		private SAPbobsCOM.Recordset CALLAZA_m_DoQuery(string callaza_a_sSQL)
+		{
+			SAPbobsCOM.Recordset callaza_l_rs = (SAPbobsCOM.Recordset)CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+			callaza_l_rs.DoQuery(callaza_a_sSQL);
+			return callaza_l_rs;
+		}
+
+		/// <summary>
+		/// First column of the first row as text; "" when there is no row. An SQL error throws.
+		/// </summary>
+		public string CALLAZA_m_GetFirstValueFromRecord(string callaza_a_sSQL)
+		{
+			SAPbobsCOM.Recordset callaza_l_rs = CALLAZA_m_DoQuery(callaza_a_sSQL);
+			if (callaza_l_rs.EoF || callaza_l_rs.Fields.Count == 0)
+				return "";
+			return Convert.ToString(callaza_l_rs.Fields.Item(0).Value, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Runs a statement; an SQL error throws
+		/// </summary>
+		public void CALLAZA_m_ExecSQLCommand(string callaza_a_sSQL)
+		{
+			CALLAZA_m_DoQuery(callaza_a_sSQL);
+		}
+
+		/// <summary>
+		/// Runs a statement; returns false with the error's text instead of throwing
+		/// </summary>
+		public bool CALLAZA_m_ExecSQLCommand(string callaza_a_sSQL, ref string callaza_a_sErrorMessage)
+		{
+			try
+			{
+				CALLAZA_m_DoQuery(callaza_a_sSQL);
+				callaza_a_sErrorMessage = "";
+				return true;
+			}
+			catch (Exception ex)
+			{
+				callaza_a_sErrorMessage = ex.Message;
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Result of a query as a DataTable with the query's column names; values as invariant text
+		/// </summary>
+		public DataTable CALLAZA_m_GetDataTable(string callaza_a_sSQL)
+		{
+			SAPbobsCOM.Recordset callaza_l_rs = CALLAZA_m_DoQuery(callaza_a_sSQL);
+			DataTable callaza_l_dt = new DataTable();
+			for (int i = 0; i < callaza_l_rs.Fields.Count; i++)
+				callaza_l_dt.Columns.Add(callaza_l_rs.Fields.Item(i).Name, typeof(string));
+			for (; !callaza_l_rs.EoF; callaza_l_rs.MoveNext())
+			{
+				DataRow callaza_l_dr = callaza_l_dt.NewRow();
+				for (int i = 0; i < callaza_l_rs.Fields.Count; i++)
+					callaza_l_dr[i] = Convert.ToString(callaza_l_rs.Fields.Item(i).Value, CultureInfo.InvariantCulture);
+				callaza_l_dt.Rows.Add(callaza_l_dr);
+			}
+			return callaza_l_dt;
+		}
+
+		/// <summary>
+		/// Releases a DataTable got from CALLAZA_m_GetDataTable; null is allowed
+		/// </summary>
+		public void CALLAZA_m_ReleaseDataTable(DataTable callaza_a_dt)
+		{
+			if (callaza_a_dt != null)
+				callaza_a_dt.Dispose();
+		}
+
+		/// <summary>
+		/// Runs a stored procedure of the company database with text arguments
+		/// </summary>
+		public CALLAZA_ResultSP CALLAZA_m_RunStoredProcedure(string callaza_a_sName, ArrayList callaza_a_alParams)
+		{
+			CALLAZA_ResultSP callaza_l_result = new CALLAZA_ResultSP();
+			StringBuilder callaza_l_sbSQL = new StringBuilder("SELECT * FROM \"" + callaza_a_sName + "\"(");
+			for (int i = 0; i < callaza_a_alParams.Count; i++)
+				callaza_l_sbSQL.Append((i > 0 ? ", " : "") + "'" + Convert.ToString(callaza_a_alParams[i], CultureInfo.InvariantCulture).Replace("'", "''") + "'");
+			callaza_l_sbSQL.Append(")");
+			try
+			{
+				callaza_l_result.CALLAZA_p_ResultTable = CALLAZA_m_GetDataTable(callaza_l_sbSQL.ToString());
+			}
+			catch (Exception ex)
+			{
+				callaza_l_result.CALLAZA_p_IsError = true;
+				callaza_l_result.CALLAZA_p_ErrorMsg = ex.Message;
+			}
+			return callaza_l_result;
+		}
+		#endregion
+
+		#region Ostatni metody
+		/// <summary>
+		/// Company information; true when the code is one this class answers
+		/// </summary>
+		public virtual bool CALLAZA_m_GetAdminInfo(string callaza_a_sCode, ref string callaza_a_sValue)
+		{
+			switch (callaza_a_sCode)
+			{
+				case "Country":
+				case "CompanyName":
+				case "AdditionalIdNumber":
+				case "PhoneNumber1":
+				case "PrintingHeader":
+					SAPbobsCOM.AdminInfo callaza_l_adminInfo = CALLAZA_p_SboCompany.GetCompanyService().GetAdminInfo();
+					switch (callaza_a_sCode)
+					{
+						case "Country": callaza_a_sValue = callaza_l_adminInfo.Country; break;
+						case "CompanyName": callaza_a_sValue = callaza_l_adminInfo.CompanyName; break;
+						case "AdditionalIdNumber": callaza_a_sValue = callaza_l_adminInfo.AdditionalIdNumber; break;
+						case "PhoneNumber1": callaza_a_sValue = callaza_l_adminInfo.PhoneNumber1; break;
+						default: callaza_a_sValue = callaza_l_adminInfo.PrintingHeader; break;
+					}
+					return true;
+				default:
+					return false;
+			}
+		}
+
+		/// <summary>
+		/// Reads the standard texts the add-on uses
+		/// </summary>
+		public virtual void CALLAZA_m_ReadStandardMessages()
+		{
+		}
+
+		/// <summary>
+		/// Text to int; 0 when it is no number
+		/// </summary>
+		public int CALLAZA_m_ParseInt(string callaza_a_sValue)
+		{
+			int callaza_l_iValue;
+			return int.TryParse((callaza_a_sValue ?? "").Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out callaza_l_iValue) ? callaza_l_iValue : 0;
+		}
+		#endregion
+	}
+}
