@@ -155,6 +155,25 @@ namespace CALLAZA.Base.Bussiness
 		}
 		#endregion
 
+		#region Formulare
+		/// <summary>
+		/// Writes a value into an edit item of the form found by its type and instance
+		/// </summary>
+		public void CALLAZA_m_SetItemValue(int callaza_a_iFormType, int callaza_a_iTypeCount, string callaza_a_sItemUID, string callaza_a_sValue)
+		{
+			SAPbouiCOM.Form callaza_l_sboForm = CALLAZA_p_SboApplication.Forms.GetFormByTypeAndCount(callaza_a_iFormType, callaza_a_iTypeCount);
+			((SAPbouiCOM.EditText)callaza_l_sboForm.Items.Item(callaza_a_sItemUID).Specific).Value = callaza_a_sValue;
+		}
+
+		/// <summary>
+		/// Value of a matrix cell (row from 1)
+		/// </summary>
+		public string CALLAZA_m_GetMatrixCellValueFromSAPForm(SAPbouiCOM.Matrix callaza_a_sboMatrix, object callaza_a_oColumn, int callaza_a_iRow)
+		{
+			return ((SAPbouiCOM.EditText)callaza_a_sboMatrix.Columns.Item(callaza_a_oColumn).Cells.Item(callaza_a_iRow).Specific).Value;
+		}
+		#endregion
+
 		#region Ostatni metody
 		/// <summary>
 		/// Company information; true when the code is one this class answers
