@@ -217,6 +217,103 @@ namespace CALLAZA.Base.Bussiness
 			int callaza_l_iValue;
 			return int.TryParse((callaza_a_sValue ?? "").Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out callaza_l_iValue) ? callaza_l_iValue : 0;
 		}
+
+		/// <summary>
+		/// Text to decimal, "." or "," as the decimal separator and no grouping, whatever the culture; 0 when it is no number
+		/// </summary>
+		public decimal CALLAZA_m_ParseDecimal(string callaza_a_sValue)
+		{
+			decimal callaza_l_dValue;
+			return decimal.TryParse((callaza_a_sValue ?? "").Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out callaza_l_dValue) ? callaza_l_dValue : 0m;
+		}
+
+		/// <summary>
+		/// Number as text with a fixed count of decimals (rounded half away from zero), "." as the separator and no grouping, whatever the culture
+		/// </summary>
+		public string CALLAZA_m_TransformNumberToString(decimal callaza_a_dValue, int callaza_a_iDecimals)
+		{
+			return Math.Round(callaza_a_dValue, callaza_a_iDecimals, MidpointRounding.AwayFromZero).ToString("F" + callaza_a_iDecimals, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// The same text as the two-argument form; every caller passes false as the flag
+		/// </summary>
+		public string CALLAZA_m_TransformNumberToString(decimal callaza_a_dValue, int callaza_a_iDecimals, bool callaza_a_bFlag)
+		{
+			return CALLAZA_m_TransformNumberToString(callaza_a_dValue, callaza_a_iDecimals);
+		}
+
+		/// <summary>
+		/// Today as yyyyMMdd
+		/// </summary>
+		public string CALLAZA_m_GetCurrentDateForSQL()
+		{
+			return DateTime.Today.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Today as yyyyMMdd, the same as the form without argument; every caller passes false as the flag
+		/// </summary>
+		public string CALLAZA_m_GetCurrentDateForSQL(bool callaza_a_bFlag)
+		{
+			return CALLAZA_m_GetCurrentDateForSQL();
+		}
+
+		/// <summary>
+		/// Number left-padded with zeros to the given count of characters
+		/// </summary>
+		public string CALLAZA_m_DoplnNaPocetZnakov(int callaza_a_iValue, int callaza_a_iWidth)
+		{
+			return callaza_a_iValue.ToString(CultureInfo.InvariantCulture).PadLeft(callaza_a_iWidth, '0');
+		}
+
+		/// <summary>
+		/// A line recoded for a bank file: letters with diacritics become the plain letters, so a finished line keeps its length.
+		/// Every caller passes "" as the option.
+		/// </summary>
+		public string CALLAZA_m_PrekodujRetazec(string callaza_a_sText, string callaza_a_sOption)
+		{
+			StringBuilder callaza_l_sb = new StringBuilder();
+			foreach (char callaza_l_c in (callaza_a_sText ?? "").Normalize(NormalizationForm.FormD))
+				if (CharUnicodeInfo.GetUnicodeCategory(callaza_l_c) != UnicodeCategory.NonSpacingMark)
+					callaza_l_sb.Append(callaza_l_c);
+			return callaza_l_sb.ToString().Normalize(NormalizationForm.FormC);
+		}
+
+		/// <summary>
+		/// The same text as the two-argument form; every caller passes "" and false
+		/// </summary>
+		public string CALLAZA_m_PrekodujRetazec(string callaza_a_sText, string callaza_a_sOption, bool callaza_a_bFlag)
+		{
+			return CALLAZA_m_PrekodujRetazec(callaza_a_sText, callaza_a_sOption);
+		}
+
+		/// <summary>
+		/// Prefix of an account written "prefix-number"; "" when it has none
+		/// </summary>
+		public string CALLAZA_m_GetPrefixOnlyFromAccount(string callaza_a_sAccount)
+		{
+			string callaza_l_sAccount = (callaza_a_sAccount ?? "").Trim();
+			int callaza_l_iPos = callaza_l_sAccount.IndexOf('-');
+			return callaza_l_iPos < 0 ? "" : callaza_l_sAccount.Substring(0, callaza_l_iPos).Trim();
+		}
+
+		/// <summary>
+		/// Number of an account written "prefix-number", without the prefix
+		/// </summary>
+		public string CALLAZA_m_GetAccountOnlyFromAccount(string callaza_a_sAccount)
+		{
+			string callaza_l_sAccount = (callaza_a_sAccount ?? "").Trim();
+			return callaza_l_sAccount.Substring(callaza_l_sAccount.IndexOf('-') + 1).Trim();
+		}
+
+		/// <summary>
+		/// true when the file (path and name, then the extension with its dot) exists
+		/// </summary>
+		public bool CALLAZA_m_IsFileExisting(string callaza_a_sPathAndName, string callaza_a_sExt)
+		{
+			return File.Exists(callaza_a_sPathAndName + callaza_a_sExt);
+		}
 		#endregion
 	}
 }

@@ -23,6 +23,9 @@ namespace CALLAZA.BANKA
 			CALLAZA_p_CLCReq = "";
 			CALLAZA_p_SqlSourceDirectoryPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data") + Path.DirectorySeparatorChar;
 			CALLAZA_p_SqlSourceExtension = ".xml";
+			// Sub-modules of the payment methods (OPYM.U_KELAR_SubModul)
+			CALLAZA_p_SubModuls["PLPR;PLN"] = "PLN";
+			CALLAZA_p_SubModuls["PLPR;PPL"] = "PPL";
 
 			CALLAZA_p_Bussiness = new CALLAZA_Bussiness(this);
 			CALLAZA_p_Bussiness.CALLAZA_m_ReadStandardMessages();

@@ -143,19 +143,22 @@ namespace CALLAZA.BANKA
                 // Only the last data source assigned to this variable is released here.
                 if (callaza_a_sboMatrixColumns != null)
                 {
-                    Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
+                    if (Marshal.IsComObject(callaza_a_sboMatrixColumns))
+                        Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
                     callaza_a_sboMatrixColumns = null;
                 }
 
                 if (callaza_a_sboDataSource != null)
                 {
-                    Marshal.ReleaseComObject(callaza_a_sboDataSource);
+                    if (Marshal.IsComObject(callaza_a_sboDataSource))
+                        Marshal.ReleaseComObject(callaza_a_sboDataSource);
                     callaza_a_sboDataSource = null;
                 }
 
                 if (callaza_a_sboDataSources != null)
                 {
-                    Marshal.ReleaseComObject(callaza_a_sboDataSources);
+                    if (Marshal.IsComObject(callaza_a_sboDataSources))
+                        Marshal.ReleaseComObject(callaza_a_sboDataSources);
                     callaza_a_sboDataSources = null;
                 }
 
@@ -273,19 +276,22 @@ namespace CALLAZA.BANKA
             {
                 if (callaza_a_sboMatrixColumns != null)
                 {
-                    Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
+                    if (Marshal.IsComObject(callaza_a_sboMatrixColumns))
+                        Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
                     callaza_a_sboMatrixColumns = null;
                 }
 
                 if (callaza_a_sboDataSource != null)
                 {
-                    Marshal.ReleaseComObject(callaza_a_sboDataSource);
+                    if (Marshal.IsComObject(callaza_a_sboDataSource))
+                        Marshal.ReleaseComObject(callaza_a_sboDataSource);
                     callaza_a_sboDataSource = null;
                 }
 
                 if (callaza_a_sboDataSources != null)
                 {
-                    Marshal.ReleaseComObject(callaza_a_sboDataSources);
+                    if (Marshal.IsComObject(callaza_a_sboDataSources))
+                        Marshal.ReleaseComObject(callaza_a_sboDataSources);
                     callaza_a_sboDataSources = null;
                 }
 

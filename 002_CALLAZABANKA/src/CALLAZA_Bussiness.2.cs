@@ -3,11 +3,6 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Data;
 using CALLAZA.Base;
-using CALLAZA.Base.Action;
-using CALLAZA.Base.Period;
-using CALLAZA.Base.DataAccess;
-using CALLAZA.Base.MessageBox;
-using CALLAZA.Base.Exceptions;
 using SAPbobsCOM;
 using SAPbouiCOM;
 

@@ -90,8 +90,8 @@ namespace CALLAZA.BANKA
                 // Place BankInfoHashtable
                 System.Collections.Hashtable htBankInfo = CALLAZA_m_GetMyBankInfo(callaza_a_sPayMethCod);
 
-                string sCompanyPayment;
-                base.CALLAZA_m_GetAdminInfo("PrintingHeader", out sCompanyPayment);
+                string sCompanyPayment = "";
+                base.CALLAZA_m_GetAdminInfo("PrintingHeader", ref sCompanyPayment);
 
                 // An empty result still produces a file with no records. True is returned and the
                 // series number is kept.
@@ -901,7 +901,7 @@ namespace CALLAZA.BANKA
             try
             {
                 int iOrder = 0;
-                string sLn, hs;
+                string sLn, hs = "";
 
                 DataTable dtSource = new DataTable();
                 if (callaza_a_bGroupPayments == true)
@@ -1012,7 +1012,7 @@ namespace CALLAZA.BANKA
                     sLn = "DI:";
                     // The company name is read again for every payment, uppercased, limited to 35
                     // characters and trimmed.
-                    CALLAZA_m_GetAdminInfo("CompanyName", out hs);
+                    CALLAZA_m_GetAdminInfo("CompanyName", ref hs);
                     hs = hs.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
                     sLn += hs;
                     objFile.WriteLine(CALLAZA_m_PrekodujRetazec(sLn, "", false));

@@ -9,10 +9,7 @@ using System.Windows.Forms;
 using SAPbobsCOM;
 
 using CALLAZA.Base;
-using CALLAZA.Base.GUI;
 using CALLAZA.Base.Bussiness;
-using CALLAZA.Base.Data;
-using CALLAZA.Base.Utility;
 
 namespace CALLAZA.BANKA
 {
