@@ -34,12 +34,16 @@ CREATE TABLE "OADM" (
     "PhoneNumber1"              varchar(20)  NOT NULL DEFAULT '',
     "PrintingHeader"            varchar(100) NOT NULL DEFAULT '',
     "AccountSegmentsSeparator"  varchar(1)   NOT NULL DEFAULT '-',
-    "DisplayCurrencyontheRight" char(1)      NOT NULL DEFAULT 'N' CHECK ("DisplayCurrencyontheRight" IN ('Y', 'N'))
+    "DisplayCurrencyontheRight" char(1)      NOT NULL DEFAULT 'N' CHECK ("DisplayCurrencyontheRight" IN ('Y', 'N')),
+    "MainCurncy"                varchar(3)   NOT NULL DEFAULT '',   -- local currency ("OCRN"."CurrCode")
+    "UseMltDims"                char(1)      NOT NULL DEFAULT 'N',  -- several cost accounting dimensions
+    "MDStyle"                   char(1)      NOT NULL DEFAULT ''
 );
 INSERT INTO "OADM" VALUES (
     'Callaza Demo s.r.o.',
     'Hlavna 12' || CHR(13) || '811 01 Bratislava' || CHR(13) || 'Slovakia',
-    'SK', '12345678', '+421 2 1234 5678', 'Callaza Demo s.r.o., Hlavna 12, 811 01 Bratislava', '-', 'N');
+    'SK', '12345678', '+421 2 1234 5678', 'Callaza Demo s.r.o., Hlavna 12, 811 01 Bratislava', '-', 'N',
+    'EUR', 'Y', 'D');
 
 -- Countries.
 CREATE TABLE "OCRY" (
@@ -95,6 +99,88 @@ CREATE TABLE "NNM2" (
     "UserSign"   int         NOT NULL REFERENCES "OUSR" ("USERID"),
     "Series"     int         NOT NULL REFERENCES "NNM1" ("Series"),
     PRIMARY KEY ("ObjectCode", "DocSubType", "UserSign")
+);
+
+-- Payment methods ("Type" 'O' outgoing; the house bank, its account "prefix-number", IBAN, SWIFT and branch).
+CREATE TABLE "OPYM" (
+    "PayMethCod" varchar(15)  PRIMARY KEY,
+    "Descript"   varchar(100) NOT NULL DEFAULT '',
+    "Type"       char(1)      NOT NULL DEFAULT 'O',
+    "BnkDflt"    varchar(30)  NOT NULL DEFAULT '',
+    "DflAccount" varchar(50)  NOT NULL DEFAULT '',
+    "DflIBAN"    varchar(50)  NOT NULL DEFAULT '',
+    "DflSwift"   varchar(50)  NOT NULL DEFAULT '',
+    "DflBranch"  varchar(50)  NOT NULL DEFAULT ''
+);
+
+-- Banks.
+CREATE TABLE "ODSC" (
+    "BankCode"   varchar(30)  NOT NULL,
+    "BankName"   varchar(250) NOT NULL DEFAULT '',
+    "SwiftNum"   varchar(50)  NOT NULL DEFAULT '',
+    "CountryCod" varchar(3)   NOT NULL DEFAULT '',
+    PRIMARY KEY ("BankCode", "CountryCod")
+);
+
+-- Business partners ("Address" is the street, "Country" an "OCRY"."Code", "LicTradNum" the partner's id).
+CREATE TABLE "OCRD" (
+    "CardCode"   varchar(15)  PRIMARY KEY,
+    "CardName"   varchar(100) NOT NULL DEFAULT '',
+    "Address"    varchar(100) NOT NULL DEFAULT '',
+    "City"       varchar(100) NOT NULL DEFAULT '',
+    "ZipCode"    varchar(20)  NOT NULL DEFAULT '',
+    "Country"    varchar(3)   NOT NULL DEFAULT '',
+    "LicTradNum" varchar(32)  NOT NULL DEFAULT ''
+);
+
+-- Bank accounts of business partners ("Account" "prefix-number").
+CREATE TABLE "OCRB" (
+    "CardCode" varchar(15)  NOT NULL REFERENCES "OCRD" ("CardCode"),
+    "BankCode" varchar(30)  NOT NULL DEFAULT '',
+    "Country"  varchar(3)   NOT NULL DEFAULT '',
+    "Account"  varchar(50)  NOT NULL DEFAULT '',
+    "IBAN"     varchar(50)  NOT NULL DEFAULT '',
+    "SwiftNum" varchar(50)  NOT NULL DEFAULT '',
+    "Branch"   varchar(50)  NOT NULL DEFAULT '',
+    "Street"   varchar(100) NOT NULL DEFAULT '',
+    "City"     varchar(100) NOT NULL DEFAULT '',
+    "AcctName" varchar(250) NOT NULL DEFAULT ''
+);
+
+-- Currencies ("DocCurrCod" the ISO code).
+CREATE TABLE "OCRN" (
+    "CurrCode"   varchar(3)  PRIMARY KEY,
+    "CurrName"   varchar(20) NOT NULL DEFAULT '',
+    "DocCurrCod" varchar(3)  NOT NULL DEFAULT ''
+);
+
+-- Cost accounting dimensions.
+CREATE TABLE "ODIM" (
+    "DimCode"   int PRIMARY KEY,
+    "DimDesc"   varchar(30) NOT NULL DEFAULT '',
+    "DimActive" char(1)     NOT NULL DEFAULT 'N'
+);
+
+-- Documents the payment orders pay or settle (A/P invoices, down payments, credit notes and corrections,
+-- drafts, A/R invoices, corrections and credit notes, incoming payments), installments, journal lines.
+DO $$
+DECLARE t text;
+BEGIN
+    FOREACH t IN ARRAY ARRAY['OPCH', 'ODPO', 'ORPC', 'OCPI', 'ODRF', 'OINV', 'OCSI', 'ORIN', 'ORCT'] LOOP
+        EXECUTE format('CREATE TABLE %I ("DocEntry" int PRIMARY KEY, "DocNum" int NOT NULL, '
+            '"CardCode" varchar(15) NOT NULL DEFAULT '''', "DocTotal" numeric(19, 6) NOT NULL DEFAULT 0)', t);
+    END LOOP;
+    FOREACH t IN ARRAY ARRAY['PCH6', 'CPI6', 'DRF6'] LOOP
+        EXECUTE format('CREATE TABLE %I ("DocEntry" int NOT NULL, "InstlmntID" int NOT NULL, '
+            '"InsTotal" numeric(19, 6) NOT NULL DEFAULT 0, PRIMARY KEY ("DocEntry", "InstlmntID"))', t);
+    END LOOP;
+END $$;
+CREATE TABLE "JDT1" (
+    "TransId" int NOT NULL,
+    "Line_ID" int NOT NULL,
+    "Debit"   numeric(19, 6) NOT NULL DEFAULT 0,
+    "Credit"  numeric(19, 6) NOT NULL DEFAULT 0,
+    PRIMARY KEY ("TransId", "Line_ID")
 );
 
 ------------------------------------------------------------------------------------------------
