@@ -293,7 +293,8 @@ namespace CALLAZA.Base.DBGenerSql
             {
                 if (l_sboUserTablesMD != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserTablesMD);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserTablesMD))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserTablesMD);
                     l_sboUserTablesMD = null;
                 }
             }
@@ -402,7 +403,8 @@ namespace CALLAZA.Base.DBGenerSql
                                 // carry over.
                                 if (l_sboUserFieldsMD != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserFieldsMD))
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
                                     l_sboUserFieldsMD = null;
                                 }
 
@@ -475,7 +477,8 @@ namespace CALLAZA.Base.DBGenerSql
             {
                 if (l_sboUserFieldsMD != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserFieldsMD))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
                     l_sboUserFieldsMD = null;
                 }
             }
@@ -736,22 +739,26 @@ namespace CALLAZA.Base.DBGenerSql
                 // reverse order they were obtained.
                 if (l_boFields != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boFields);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boFields))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boFields);
                     l_boFields = null;
                 }
                 if (l_boUserFields != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserFields);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boUserFields))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserFields);
                     l_boUserFields = null;
                 }
                 if (l_boUserTable != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTable);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boUserTable))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTable);
                     l_boUserTable = null;
                 }
                 if (l_boUserTables != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTables);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boUserTables))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTables);
                     l_boUserTables = null;
                 }
                 if (l_callazaDataSupply != null)
@@ -1829,7 +1836,8 @@ namespace CALLAZA.Base.DBGenerSql
                     {
                         if (l_sboUserObjects != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserObjects))
+                                System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
                             l_sboUserObjects = null;
                         }
                         l_sboUserObjects = (SAPbobsCOM.UserObjectsMD)callaza_i_sboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserObjectsMD);
@@ -2053,7 +2061,8 @@ namespace CALLAZA.Base.DBGenerSql
                             // The object is released before the SQL deletes and fetched again
                             // afterwards, so GetByKey reads the collections without the removed
                             // rows.
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserObjects))
+                                System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
                             l_sboUserObjects = null;
 
                             string l_sSafeCode = l_sCode.Replace("'", "''");
@@ -2315,7 +2324,8 @@ namespace CALLAZA.Base.DBGenerSql
             {
                 if (l_sboUserObjects != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserObjects))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
                     l_sboUserObjects = null;
                 }
             }
@@ -2348,7 +2358,7 @@ namespace CALLAZA.Base.DBGenerSql
             try
             {
                 string l_sSQLCommand = "UPDATE \"OUDO\" SET \"NewFormSrf\"=N'" + callaza_a_sFormSRF.Replace("'", "''") + "' WHERE \"Code\"=N'" + callaza_a_sCode.Replace("'", "''") + "'";
-                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(l_sSQLCommand, out l_sErrorMessage);
+                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(l_sSQLCommand, ref l_sErrorMessage);
             }
             catch (Exception ex)
             {
