@@ -201,6 +201,20 @@ namespace CALLAZA.Tests
 				Assert.Equal("cancelled", c.CALLAZA_p_AddOn.CALLAZA_p_SboApplication.MessageBoxTexts[c.CALLAZA_p_AddOn.CALLAZA_p_SboApplication.MessageBoxTexts.Count - 1]);
 			}
 		}
+
+		[Fact]
+		public void DBGenerStoredProcedures_ReturnsTheFailedStepsError_WhenALaterStepSucceeds()
+		{
+			using (CALLAZA_TestCompany c = new CALLAZA_TestCompany())
+			{
+				int callaza_l_iInc = 0;
+				string callaza_l_sError;
+				Assert.False(CALLAZA_m_Gener(c).CALLAZA_m_DBGenerStoredProcedures(CALLAZA_m_Ds("SP_DS", "<SP><function><uid>1</uid><name>KELAR_fnBad</name><content>CREATE FUNCTION KELAR_fnBad( AS</content></function>"
+					+ "<procedure><uid>1</uid><name>KELAR_spOk</name><content>CREATE PROCEDURE \"KELAR_spOk\"() LANGUAGE sql AS $$ SELECT 1 $$</content></procedure></SP>"), 2, ref callaza_l_iInc, out callaza_l_sError));
+				Assert.Contains("syntax error", callaza_l_sError);
+				Assert.Equal(1L, c.CALLAZA_m_Scalar("SELECT COUNT(*) FROM pg_proc WHERE proname = 'KELAR_spOk'"));
+			}
+		}
 		#endregion
 	}
 }

@@ -94,25 +94,25 @@ namespace CALLAZA.Base.DBGenerSql
                 // dataset exactly, because Tables.Contains compares names that way.
                 if (callaza_l_dsStoredProcedure.Tables.Contains("function"))
                 {
-                    if (!this.CALLAZA_m_CreateFunctions(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateFunctions(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
                 if (callaza_l_dsStoredProcedure.Tables.Contains("procedure"))
                 {
-                    if (!this.CALLAZA_m_CreateStoredProcedures(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateStoredProcedures(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
                 if (callaza_l_dsStoredProcedure.Tables.Contains("index"))
                 {
-                    if (!this.CALLAZA_m_CreateIndexes(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateIndexes(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
                 if (callaza_l_dsStoredProcedure.Tables.Contains("view"))
                 {
-                    if (!this.CALLAZA_m_CreateViews(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateViews(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
@@ -1283,12 +1283,11 @@ namespace CALLAZA.Base.DBGenerSql
         /// <summary>
         /// Recreates every stored procedure in the "procedure" table, honouring the per-row
         /// CLCreate flag. The first exception stops the loop; its message is logged, shown and
-        /// returned through the out parameter.
+        /// returned through the ref parameter.
         /// </summary>
-        private bool CALLAZA_m_CreateStoredProcedures(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateStoredProcedures(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sName = string.Empty;
             string l_sContent = string.Empty;
@@ -1371,10 +1370,9 @@ namespace CALLAZA.Base.DBGenerSql
         /// Same flow as stored procedures, for the "function" table. The functions step runs first
         /// in the caller, so procedures created later can reference the functions.
         /// </summary>
-        private bool CALLAZA_m_CreateFunctions(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateFunctions(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sName = string.Empty;
             string l_sContent = string.Empty;
@@ -1449,10 +1447,9 @@ namespace CALLAZA.Base.DBGenerSql
         /// Recreates indexes from the "index" table. There is no CLCreate check here, so every
         /// index row is always rebuilt, and each row advances progress.
         /// </summary>
-        private bool CALLAZA_m_CreateIndexes(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateIndexes(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sTableName = string.Empty;
             string l_sName = string.Empty;
@@ -1638,10 +1635,9 @@ namespace CALLAZA.Base.DBGenerSql
         /// Same flow as stored procedures, for the "view" table. The caller runs this last, after
         /// functions, procedures and indexes exist.
         /// </summary>
-        private bool CALLAZA_m_CreateViews(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateViews(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sName = string.Empty;
             string l_sContent = string.Empty;
