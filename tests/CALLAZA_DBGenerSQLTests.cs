@@ -159,6 +159,7 @@ namespace CALLAZA.Tests
 				Assert.True(callaza_l_gen.CALLAZA_m_DBGenerObjects(CALLAZA_m_Ds("OB_DS", string.Format(callaza_l_sXml, "Object", "N",
 					"<FindColumns><ColumnAlias>Name</ColumnAlias><ColumnDescription>Name</ColumnDescription></FindColumns>")), 2, ref callaza_l_iInc), CALLAZA_p_Log);
 				Assert.Equal("Object|N|<form id=\"Object\"/>|KELAR_UML|2|1|1", c.CALLAZA_m_Scalar(CALLAZA_c_sUdoSummary));
+				Assert.Matches(@"KELAR_UDO \.+ created", CALLAZA_p_Log);
 
 				Assert.True(callaza_l_gen.CALLAZA_m_DBGenerObjects(CALLAZA_m_Ds("OB_DS", string.Format(callaza_l_sXml, "Object 2", "Y", "")), 2, ref callaza_l_iInc), CALLAZA_p_Log);
 				Assert.Equal("Object 2|Y|<form id=\"Object 2\"/>|KELAR_UML|1|1|1", c.CALLAZA_m_Scalar(CALLAZA_c_sUdoSummary));

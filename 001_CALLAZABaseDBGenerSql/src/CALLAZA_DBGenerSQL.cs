@@ -2040,7 +2040,7 @@ namespace CALLAZA.Base.DBGenerSql
                                         callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sErrorMessage, callaza_i_sDistance);
                                     }
                                     else
-                                        callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sCode + callaza_i_sDistance + callaza_i_sExist, callaza_i_sDistance);
+                                        callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sCode + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
                                 }
                                 else
                                     callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sCode + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
