@@ -159,6 +159,7 @@ namespace CALLAZA.Tests
 				Assert.True(callaza_l_gen.CALLAZA_m_DBGenerObjects(CALLAZA_m_Ds("OB_DS", string.Format(callaza_l_sXml, "Object", "N",
 					"<FindColumns><ColumnAlias>Name</ColumnAlias><ColumnDescription>Name</ColumnDescription></FindColumns>")), 2, ref callaza_l_iInc), CALLAZA_p_Log);
 				Assert.Equal("Object|N|<form id=\"Object\"/>|KELAR_UML|2|1|1", c.CALLAZA_m_Scalar(CALLAZA_c_sUdoSummary));
+				Assert.Matches(@"KELAR_UDO \.+ created", CALLAZA_p_Log);
 
 				Assert.True(callaza_l_gen.CALLAZA_m_DBGenerObjects(CALLAZA_m_Ds("OB_DS", string.Format(callaza_l_sXml, "Object 2", "Y", "")), 2, ref callaza_l_iInc), CALLAZA_p_Log);
 				Assert.Equal("Object 2|Y|<form id=\"Object 2\"/>|KELAR_UML|1|1|1", c.CALLAZA_m_Scalar(CALLAZA_c_sUdoSummary));
@@ -199,6 +200,20 @@ namespace CALLAZA.Tests
 				Assert.Equal("KELAR_C1", c.CALLAZA_m_Scalar("SELECT string_agg(\"TableName\", ',') FROM \"OUTB\" WHERE \"TableName\" LIKE 'KELAR_C%'"));
 				Assert.EndsWith("cancelled" + Environment.NewLine, CALLAZA_p_Log);
 				Assert.Equal("cancelled", c.CALLAZA_p_AddOn.CALLAZA_p_SboApplication.MessageBoxTexts[c.CALLAZA_p_AddOn.CALLAZA_p_SboApplication.MessageBoxTexts.Count - 1]);
+			}
+		}
+
+		[Fact]
+		public void DBGenerStoredProcedures_ReturnsTheFailedStepsError_WhenALaterStepSucceeds()
+		{
+			using (CALLAZA_TestCompany c = new CALLAZA_TestCompany())
+			{
+				int callaza_l_iInc = 0;
+				string callaza_l_sError;
+				Assert.False(CALLAZA_m_Gener(c).CALLAZA_m_DBGenerStoredProcedures(CALLAZA_m_Ds("SP_DS", "<SP><function><uid>1</uid><name>KELAR_fnBad</name><content>CREATE FUNCTION KELAR_fnBad( AS</content></function>"
+					+ "<procedure><uid>1</uid><name>KELAR_spOk</name><content>CREATE PROCEDURE \"KELAR_spOk\"() LANGUAGE sql AS $$ SELECT 1 $$</content></procedure></SP>"), 2, ref callaza_l_iInc, out callaza_l_sError));
+				Assert.Contains("syntax error", callaza_l_sError);
+				Assert.Equal(1L, c.CALLAZA_m_Scalar("SELECT COUNT(*) FROM pg_proc WHERE proname = 'KELAR_spOk'"));
 			}
 		}
 		#endregion
