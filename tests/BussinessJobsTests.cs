@@ -75,10 +75,10 @@ namespace CALLAZA.Tests
 		}
 
 		[Fact]
-		public void GetColumnDescr_gives_the_fields_description_or_for_an_unknown_field_the_table_name()
+		public void GetColumnDescr_gives_the_fields_description_or_for_an_unknown_field_its_name()
 		{
 			Assert.Equal("Series", callaza_i_bl.CALLAZA_m_GetColumnDescr("@KELAR_BABO1", "U_KELAR_Series"));
-			Assert.Equal("@KELAR_BABO1", callaza_i_bl.CALLAZA_m_GetColumnDescr("@KELAR_BABO1", "U_NoSuch"));
+			Assert.Equal("U_NoSuch", callaza_i_bl.CALLAZA_m_GetColumnDescr("@KELAR_BABO1", "U_NoSuch"));
 		}
 
 		[Fact]

@@ -140,7 +140,7 @@ namespace CALLAZA.BANKA
                 callaza_a_sColumnDescr = CALLAZA_m_GetFirstValueFromRecord(callaza_a_sStr);
                 if (callaza_a_sColumnDescr == "")
                 {
-                    callaza_a_sColumnDescr = callaza_a_sTableName;
+                    callaza_a_sColumnDescr = a_sColumnName;
                 }
                 else
                 {
@@ -149,7 +149,7 @@ namespace CALLAZA.BANKA
             }
             catch
             {
-                callaza_a_sColumnDescr = callaza_a_sTableName;
+                callaza_a_sColumnDescr = a_sColumnName;
             }
             return callaza_a_sColumnDescr;
         }
