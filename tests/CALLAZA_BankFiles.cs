@@ -100,7 +100,7 @@ namespace CALLAZA.Tests
 		private void CALLAZA_m_Seed(string callaza_a_sCur)
 		{
 			CALLAZA_TestCompany c = CALLAZA_p_Company;
-			c.CALLAZA_m_Exec("UPDATE \"OADM\" SET \"CompnyName\" = @p0, \"CompnyAddr\" = @p1, \"Country\" = 'CZ', \"Phone1\" = @p2, \"PrintHeadr\" = @p3, \"AddId\" = @p4, \"MainCurncy\" = 'CZK'",
+			c.CALLAZA_m_Exec("UPDATE \"OADM\" SET \"CompanyName\" = @p0, \"Address\" = @p1, \"Country\" = 'CZ', \"PhoneNumber1\" = @p2, \"PrintingHeader\" = @p3, \"AdditionalIdNumber\" = @p4",
 				CALLAZA_c_CompanyName, "Vaclavske namesti 1\r110 00 Praha 1", CALLAZA_c_Phone, CALLAZA_c_PrintingHeader, CALLAZA_c_CompanyId);
 			c.CALLAZA_m_Exec("INSERT INTO \"OCRY\" (\"Code\", \"Name\") SELECT v.c, v.n FROM (VALUES ('CZ', 'Czech Republic'), ('AT', 'Austria')) AS v(c, n) WHERE NOT EXISTS (SELECT 1 FROM \"OCRY\" o WHERE o.\"Code\" = v.c)");
 			foreach (string[] b in callaza_i_aBanks)
