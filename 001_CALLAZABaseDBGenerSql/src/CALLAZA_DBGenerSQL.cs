@@ -94,25 +94,25 @@ namespace CALLAZA.Base.DBGenerSql
                 // dataset exactly, because Tables.Contains compares names that way.
                 if (callaza_l_dsStoredProcedure.Tables.Contains("function"))
                 {
-                    if (!this.CALLAZA_m_CreateFunctions(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateFunctions(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
                 if (callaza_l_dsStoredProcedure.Tables.Contains("procedure"))
                 {
-                    if (!this.CALLAZA_m_CreateStoredProcedures(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateStoredProcedures(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
                 if (callaza_l_dsStoredProcedure.Tables.Contains("index"))
                 {
-                    if (!this.CALLAZA_m_CreateIndexes(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateIndexes(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
                 if (callaza_l_dsStoredProcedure.Tables.Contains("view"))
                 {
-                    if (!this.CALLAZA_m_CreateViews(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, out callaza_a_sErrorMessage))
+                    if (!this.CALLAZA_m_CreateViews(callaza_l_dsStoredProcedure, callaza_a_iMaxCounter, ref callaza_a_iIncrementCount, ref callaza_a_sErrorMessage))
                         l_bResult = false;
                 }
 
@@ -293,7 +293,8 @@ namespace CALLAZA.Base.DBGenerSql
             {
                 if (l_sboUserTablesMD != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserTablesMD);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserTablesMD))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserTablesMD);
                     l_sboUserTablesMD = null;
                 }
             }
@@ -402,7 +403,8 @@ namespace CALLAZA.Base.DBGenerSql
                                 // carry over.
                                 if (l_sboUserFieldsMD != null)
                                 {
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserFieldsMD))
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
                                     l_sboUserFieldsMD = null;
                                 }
 
@@ -475,7 +477,8 @@ namespace CALLAZA.Base.DBGenerSql
             {
                 if (l_sboUserFieldsMD != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserFieldsMD))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserFieldsMD);
                     l_sboUserFieldsMD = null;
                 }
             }
@@ -736,22 +739,26 @@ namespace CALLAZA.Base.DBGenerSql
                 // reverse order they were obtained.
                 if (l_boFields != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boFields);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boFields))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boFields);
                     l_boFields = null;
                 }
                 if (l_boUserFields != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserFields);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boUserFields))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserFields);
                     l_boUserFields = null;
                 }
                 if (l_boUserTable != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTable);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boUserTable))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTable);
                     l_boUserTable = null;
                 }
                 if (l_boUserTables != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTables);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_boUserTables))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_boUserTables);
                     l_boUserTables = null;
                 }
                 if (l_callazaDataSupply != null)
@@ -1276,12 +1283,11 @@ namespace CALLAZA.Base.DBGenerSql
         /// <summary>
         /// Recreates every stored procedure in the "procedure" table, honouring the per-row
         /// CLCreate flag. The first exception stops the loop; its message is logged, shown and
-        /// returned through the out parameter.
+        /// returned through the ref parameter.
         /// </summary>
-        private bool CALLAZA_m_CreateStoredProcedures(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateStoredProcedures(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sName = string.Empty;
             string l_sContent = string.Empty;
@@ -1364,10 +1370,9 @@ namespace CALLAZA.Base.DBGenerSql
         /// Same flow as stored procedures, for the "function" table. The functions step runs first
         /// in the caller, so procedures created later can reference the functions.
         /// </summary>
-        private bool CALLAZA_m_CreateFunctions(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateFunctions(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sName = string.Empty;
             string l_sContent = string.Empty;
@@ -1442,10 +1447,9 @@ namespace CALLAZA.Base.DBGenerSql
         /// Recreates indexes from the "index" table. There is no CLCreate check here, so every
         /// index row is always rebuilt, and each row advances progress.
         /// </summary>
-        private bool CALLAZA_m_CreateIndexes(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateIndexes(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sTableName = string.Empty;
             string l_sName = string.Empty;
@@ -1631,10 +1635,9 @@ namespace CALLAZA.Base.DBGenerSql
         /// Same flow as stored procedures, for the "view" table. The caller runs this last, after
         /// functions, procedures and indexes exist.
         /// </summary>
-        private bool CALLAZA_m_CreateViews(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, out string callaza_a_sErrorMessage)
+        private bool CALLAZA_m_CreateViews(DataSet callaza_a_dsClassDataset, int callaza_a_iMaxCounter, ref int callaza_a_iIncrementCount, ref string callaza_a_sErrorMessage)
         {
             bool l_bResult = true;
-            callaza_a_sErrorMessage = string.Empty;
             string l_sSelect = string.Empty;
             string l_sName = string.Empty;
             string l_sContent = string.Empty;
@@ -1829,7 +1832,8 @@ namespace CALLAZA.Base.DBGenerSql
                     {
                         if (l_sboUserObjects != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserObjects))
+                                System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
                             l_sboUserObjects = null;
                         }
                         l_sboUserObjects = (SAPbobsCOM.UserObjectsMD)callaza_i_sboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserObjectsMD);
@@ -2036,7 +2040,7 @@ namespace CALLAZA.Base.DBGenerSql
                                         callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sErrorMessage, callaza_i_sDistance);
                                     }
                                     else
-                                        callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sCode + callaza_i_sDistance + callaza_i_sExist, callaza_i_sDistance);
+                                        callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sCode + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
                                 }
                                 else
                                     callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sCode + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
@@ -2053,7 +2057,8 @@ namespace CALLAZA.Base.DBGenerSql
                             // The object is released before the SQL deletes and fetched again
                             // afterwards, so GetByKey reads the collections without the removed
                             // rows.
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserObjects))
+                                System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
                             l_sboUserObjects = null;
 
                             string l_sSafeCode = l_sCode.Replace("'", "''");
@@ -2315,7 +2320,8 @@ namespace CALLAZA.Base.DBGenerSql
             {
                 if (l_sboUserObjects != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(l_sboUserObjects))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(l_sboUserObjects);
                     l_sboUserObjects = null;
                 }
             }
@@ -2348,7 +2354,7 @@ namespace CALLAZA.Base.DBGenerSql
             try
             {
                 string l_sSQLCommand = "UPDATE \"OUDO\" SET \"NewFormSrf\"=N'" + callaza_a_sFormSRF.Replace("'", "''") + "' WHERE \"Code\"=N'" + callaza_a_sCode.Replace("'", "''") + "'";
-                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(l_sSQLCommand, out l_sErrorMessage);
+                callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(l_sSQLCommand, ref l_sErrorMessage);
             }
             catch (Exception ex)
             {
