@@ -66,7 +66,11 @@ namespace CALLAZA.Tests
 			using (NpgsqlConnection callaza_l_conn = new NpgsqlConnection(callaza_i_sServer + ";Database=postgres"))
 			{
 				callaza_l_conn.Open();
-				new NpgsqlCommand("DROP DATABASE IF EXISTS \"" + callaza_i_sDatabase + "\" WITH (FORCE)", callaza_l_conn).ExecuteNonQuery();
+				// Ends this role's sessions still on the database (add-ons a test did not close); DROP DATABASE waits for them
+				// and stops autovacuum there itself, which WITH (FORCE) may not do without higher rights.
+				new NpgsqlCommand("SELECT pg_terminate_backend(pid) FROM pg_stat_activity WHERE datname = @p0 AND usename = current_user AND pid <> pg_backend_pid()", callaza_l_conn)
+					{ Parameters = { new NpgsqlParameter("p0", callaza_i_sDatabase) } }.ExecuteNonQuery();
+				new NpgsqlCommand("DROP DATABASE IF EXISTS \"" + callaza_i_sDatabase + "\"", callaza_l_conn).ExecuteNonQuery();
 			}
 		}
 	}
