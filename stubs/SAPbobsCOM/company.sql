@@ -1,6 +1,6 @@
 -- Stand-in for SAP Business One's company database (used by the DI API stand-in, stubs/SAPbobsCOM).
 -- Run once on an empty PostgreSQL database, e.g.
---   createdb -h 127.0.0.1 -U callaza company && psql -h 127.0.0.1 -U callaza -d company -f company.sql
+--   createdb -h localhost -U callaza company && psql -h localhost -U callaza -d company -f company.sql
 -- It holds only the SAP tables and columns the project touches, sample company data, SAP's
 -- metadata tables (kept by UserTablesMD, UserFieldsMD, UserObjectsMD) and stand-ins for the SQL
 -- Server catalogue the project queries.
