@@ -174,6 +174,9 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(true))
 			{
+				// A SEPA charge bearer code has four letters
+				f.CALLAZA_p_Rows[2].Charges = "SLEV";
+				f.CALLAZA_p_Company.CALLAZA_m_Exec("UPDATE \"@KELAR_BABO1\" SET \"U_KELAR_Charges\" = 'SLEV' WHERE \"Code\" = '3'");
 				Write(f, callaza_a_sStrOut, callaza_i_sToday + "PAIN001001.xml");
 				bool cb = callaza_a_sStrOut == "S02O";
 				XmlElement x;

@@ -76,8 +76,12 @@ namespace CALLAZA.Tests
 					Assert.Equal(3L, c.CALLAZA_m_Scalar("SELECT COUNT(*) FROM \"CUFD\" WHERE \"TableID\" = '@KELAR_BACNT'"));
 					Assert.Equal(new[] { "1", "2", "1" }, new[] { CALLAZA_m_NextFile(callaza_l_bus, "K01O"), CALLAZA_m_NextFile(callaza_l_bus, "K01O"), CALLAZA_m_NextFile(callaza_l_bus, "G01O") });
 
+					// A company whose payment rows' charges still hold 3 characters gets them widened to 4
+					c.CALLAZA_m_Exec("ALTER TABLE \"@KELAR_BABO1\" ALTER COLUMN \"U_KELAR_Charges\" TYPE varchar(3); "
+						+ "UPDATE \"CUFD\" SET \"EditSize\" = 3 WHERE \"TableID\" = '@KELAR_BABO1' AND \"AliasID\" = 'KELAR_Charges'");
 					Assert.Equal(0, CALLAZA.BANKA.Program.Main(new[] { c.CALLAZA_p_ConnectionString }));
 					Assert.Equal("3", CALLAZA_m_NextFile(callaza_l_bus, "K01O"));
+					Assert.Equal(4, c.CALLAZA_m_Scalar("SELECT character_maximum_length FROM information_schema.columns WHERE table_name = '@KELAR_BABO1' AND column_name = 'U_KELAR_Charges'"));
 					string callaza_l_sText = File.ReadAllText(callaza_l_sLog);
 					Assert.Contains("KELAR_BACNT.U_LastVal ", callaza_l_sText);
 					Assert.Contains("sp_KELAR_BANKA_GetNextFile ", callaza_l_sText);

@@ -63,6 +63,14 @@ namespace CALLAZA.Tests
 
 			Assert.Equal("SK", callaza_l_bl.CALLAZA_m_GetCompanyAddresses(out callaza_l_s1, out callaza_l_s2, out callaza_l_s3, true));
 			Assert.Equal(new[] { "Hlavna 12", "811 01 Bratislava", "" }, new[] { callaza_l_s1, callaza_l_s2, callaza_l_s3 });
+
+			// An empty first line, or the country cleared from it: the other two move up and the third is empty
+			callaza_i_company.CALLAZA_m_Exec("UPDATE \"OADM\" SET \"Address\" = @p0", "\rMasarykova 15\r586 01 Jihlava");
+			callaza_l_bl.CALLAZA_m_GetCompanyAddresses(out callaza_l_s1, out callaza_l_s2, out callaza_l_s3, false);
+			Assert.Equal(new[] { "Masarykova 15", "586 01 Jihlava", "" }, new[] { callaza_l_s1, callaza_l_s2, callaza_l_s3 });
+			callaza_i_company.CALLAZA_m_Exec("UPDATE \"OADM\" SET \"Address\" = @p0", "Slovakia\rHlavna 12\r811 01 Bratislava");
+			callaza_l_bl.CALLAZA_m_GetCompanyAddresses(out callaza_l_s1, out callaza_l_s2, out callaza_l_s3, true);
+			Assert.Equal(new[] { "Hlavna 12", "811 01 Bratislava", "" }, new[] { callaza_l_s1, callaza_l_s2, callaza_l_s3 });
 		}
 
 		[Fact]

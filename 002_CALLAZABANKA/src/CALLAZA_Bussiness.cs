@@ -421,11 +421,12 @@ namespace CALLAZA.BANKA
 						callaza_a_sAddress1 = "";
 				}
 				// The compaction is two single steps, not a loop. An empty Address1 takes Address2
-				// and Address3 up one place, but Address3 is not cleared in this branch.
+				// and Address3 up one place, and Address3 is cleared.
 				if (callaza_a_sAddress1 == "")
 				{
 					callaza_a_sAddress1 = callaza_a_sAddress2;
 					callaza_a_sAddress2 = callaza_a_sAddress3;
+					callaza_a_sAddress3 = "";
 				}
 				// This runs after the first shift, so it tests the value that may just have moved
 				// into Address2. When it fires, Address3 moves up and is cleared.
