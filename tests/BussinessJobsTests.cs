@@ -45,7 +45,7 @@ namespace CALLAZA.Tests
 		[Fact]
 		public void SeriesObjects_reads_series_and_sets_the_defaults_of_the_current_user_all_users_and_one_user()
 		{
-			callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"OUSR\" VALUES (2, 'clerk', 'Clerk', 'N')");
+			callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"OUSR\" VALUES (2)");
 			SAPbobsCOM.Company callaza_l_company = callaza_i_company.CALLAZA_p_AddOn.CALLAZA_p_SboCompany;
 			Func<string, object[], object> callaza_l_call = (m, p) => callaza_i_bl.CALLAZA_m_SeriesObjects(m, new ArrayList(p), true);
 			Func<int, int> callaza_l_default = u =>
@@ -123,7 +123,7 @@ namespace CALLAZA.Tests
 		[Fact]
 		public void GetISOCurrCod_gives_the_ISO_code_or_nothing_and_the_message_for_an_unknown_key()
 		{
-			callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"OCRN\" VALUES ('Kč', 'Czech koruna', 'CZK')");
+			callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"OCRN\" VALUES ('Kč', 'CZK')");
 			string callaza_l_sErr;
 			Assert.Equal("CZK", callaza_i_bl.CALLAZA_m_GetISOCurrCod("Kč", out callaza_l_sErr));
 			Assert.Equal("", callaza_l_sErr);
@@ -190,9 +190,11 @@ namespace CALLAZA.Tests
 			string[] callaza_l_sTables = { "OPCH", "PCH6", "ODPO", "ORPC", "OCPI", "CPI6", "ODRF", "DRF6", "JDT1", "OINV", "OCSI", "ORIN", "ORCT" };
 			foreach (string t in callaza_l_sTables)
 			{
-				string callaza_l_sKeys = t == "JDT1" ? "\"TransId\", \"Line_ID\"" : t.EndsWith("6") ? "\"DocEntry\", \"InstlmntID\"" : "\"DocEntry\", \"DocNum\"";
+				string callaza_l_sKeys = t == "JDT1" ? "\"TransId\", \"Line_ID\", " : t.EndsWith("6") ? "\"DocEntry\", \"InstlmntID\", " : "\"DocEntry\", ";
+				string callaza_l_sLine = t == "JDT1" || t.EndsWith("6") ? ", 1" : "";
 				decimal callaza_l_dWrong = t == "ORPC" || t == "OINV" || t == "OCSI" ? 5m : -5m;
-				callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"" + t + "\" (" + callaza_l_sKeys + ", \"U_KELAR_BAmP\") VALUES (1, 1, @p0), (2, 2, @p1)", callaza_l_dWrong, -callaza_l_dWrong);
+				callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"" + t + "\" (" + callaza_l_sKeys + "\"U_KELAR_BAmP\") VALUES (1" + callaza_l_sLine + ", @p0), (2" + callaza_l_sLine + ", @p1)",
+					callaza_l_dWrong, -callaza_l_dWrong);
 			}
 			callaza_i_company.CALLAZA_m_Exec("INSERT INTO \"@KELAR_BAPPL\" (\"Code\", \"Name\", \"U_KELAR_BAmP\") VALUES ('1', '1', -3), ('2', '2', 4)");
 

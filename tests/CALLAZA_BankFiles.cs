@@ -105,13 +105,13 @@ namespace CALLAZA.Tests
 			c.CALLAZA_m_Exec("INSERT INTO \"OCRY\" (\"Code\", \"Name\") SELECT v.c, v.n FROM (VALUES ('CZ', 'Czech Republic'), ('AT', 'Austria')) AS v(c, n) WHERE NOT EXISTS (SELECT 1 FROM \"OCRY\" o WHERE o.\"Code\" = v.c)");
 			foreach (string[] b in callaza_i_aBanks)
 				c.CALLAZA_m_Exec("INSERT INTO \"ODSC\" (\"BankCode\", \"BankName\", \"SwiftNum\", \"CountryCod\") VALUES (@p0, @p1, @p2, @p3)", b[0], b[1], b[2], b[3]);
-			c.CALLAZA_m_Exec("INSERT INTO \"OPYM\" (\"PayMethCod\", \"Descript\", \"Type\", \"BnkDflt\", \"DflAccount\", \"DflIBAN\", \"DflSwift\", \"DflBranch\", \"U_KELAR_SubModul\", \"U_KELAR_OutDir\", \"U_KELAR_OutExt\", \"U_KELAR_Curr\") "
-				+ "VALUES (@p0, 'Payment orders', 'O', @p1, @p2, @p3, @p4, 'Praha 1', @p5, @p6, 'txt', @p7)",
+			c.CALLAZA_m_Exec("INSERT INTO \"OPYM\" (\"PayMethCod\", \"BnkDflt\", \"DflAccount\", \"DflIBAN\", \"DflSwift\", \"U_KELAR_SubModul\", \"U_KELAR_OutDir\", \"U_KELAR_OutExt\", \"U_KELAR_Curr\") "
+				+ "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 'txt', @p7)",
 				CALLAZA_p_PayMethCod, CALLAZA_c_HouseBank, CALLAZA_c_HouseAccount, CALLAZA_c_HouseIBAN, CALLAZA_c_HouseSwift, CALLAZA_p_TypPlatby, CALLAZA_p_OutDir, callaza_a_sCur);
 			foreach (string[] p in new[] { CALLAZA_p_Partner1, CALLAZA_p_Partner2 })
 			{
-				c.CALLAZA_m_Exec("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"Address\", \"City\", \"ZipCode\", \"Country\", \"LicTradNum\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
-					p[0], p[1], p[2], p[3], p[4], p[5], p[6]);
+				c.CALLAZA_m_Exec("INSERT INTO \"OCRD\" (\"CardCode\", \"CardName\", \"Address\", \"City\", \"Country\", \"LicTradNum\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+					p[0], p[1], p[2], p[3], p[5], p[6]);
 				c.CALLAZA_m_Exec("INSERT INTO \"OCRB\" (\"CardCode\", \"BankCode\", \"Country\", \"Account\", \"IBAN\", \"SwiftNum\", \"Branch\", \"Street\", \"City\", \"AcctName\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)",
 					p[0], p[7], p[5], p[8], p[9], p[10], p[11], p[12], p[3], p[1]);
 			}
@@ -121,15 +121,14 @@ namespace CALLAZA.Tests
 			{
 				string callaza_l_sCode = (++callaza_l_iCode).ToString();
 				string callaza_l_sTable = r.DocType == "FA" ? "OPCH" : "ODPO";
-				c.CALLAZA_m_Exec("INSERT INTO \"" + callaza_l_sTable + "\" (\"DocEntry\", \"DocNum\", \"CardCode\", \"DocTotal\", \"U_KELAR_BAmP\") VALUES (@p0, @p1, @p2, @p3, 0)",
-					r.DocEntry, int.Parse(r.DocNum), r.CardCode, r.Amount);
+				c.CALLAZA_m_Exec("INSERT INTO \"" + callaza_l_sTable + "\" (\"DocEntry\", \"U_KELAR_BAmP\") VALUES (@p0, 0)", r.DocEntry);
 				if (callaza_l_sTable == "OPCH")
-					c.CALLAZA_m_Exec("INSERT INTO \"PCH6\" (\"DocEntry\", \"InstlmntID\", \"InsTotal\", \"U_KELAR_BAmP\") VALUES (@p0, @p1, @p2, 0)", r.DocEntry, r.InstlmntID, r.Amount);
-				c.CALLAZA_m_Exec("INSERT INTO \"@KELAR_BABO1\" (\"Code\", \"Name\", \"U_KELAR_Series\", \"U_KELAR_Status\", \"U_KELAR_File\", \"U_KELAR_PayMeth\", \"U_KELAR_DocType\", \"U_KELAR_DocEntry\", "
+					c.CALLAZA_m_Exec("INSERT INTO \"PCH6\" (\"DocEntry\", \"InstlmntID\", \"U_KELAR_BAmP\") VALUES (@p0, @p1, 0)", r.DocEntry, r.InstlmntID);
+				c.CALLAZA_m_Exec("INSERT INTO \"@KELAR_BABO1\" (\"Code\", \"Name\", \"U_KELAR_Series\", \"U_KELAR_Status\", \"U_KELAR_File\", \"U_KELAR_DocType\", \"U_KELAR_DocEntry\", "
 					+ "\"U_KELAR_InstlmntID\", \"U_KELAR_DocNum\", \"U_KELAR_CardCode\", \"U_KELAR_CardName\", \"U_KELAR_DueDate\", \"U_KELAR_Amount\", \"U_KELAR_DocCur\", \"U_KELAR_IBAN\", "
 					+ "\"U_KELAR_Account\", \"U_KELAR_BankCode\", \"U_KELAR_Charges\", \"U_KELAR_ConsSym\", \"U_KELAR_VarSym\", \"U_KELAR_SpecSym\", \"U_KELAR_Avizo\", \"U_KELAR_Pozn\") "
-					+ "VALUES (@p0, @p0, @p1, '0', '', @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17, @p18, @p19, @p20)",
-					callaza_l_sCode, CALLAZA_c_Series, CALLAZA_p_PayMethCod, r.DocType, r.DocEntry, r.InstlmntID, r.DocNum, r.CardCode, r.CardName, r.DueDate, (double)r.Amount,
+					+ "VALUES (@p0, @p0, @p1, '0', '', @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17, @p18, @p19)",
+					callaza_l_sCode, CALLAZA_c_Series, r.DocType, r.DocEntry, r.InstlmntID, r.DocNum, r.CardCode, r.CardName, r.DueDate, (double)r.Amount,
 					r.DocCur, r.IBAN, r.Account, r.BankCode, r.Charges, r.ConsSym, r.VarSym, r.SpecSym, r.Avizo, r.Pozn);
 				if (CALLAZA_p_TypPlatby == "PPL")
 					c.CALLAZA_m_Exec("INSERT INTO \"@KELAR_BAPPL\" (\"Code\", \"Name\", \"U_KELAR_Series\", \"U_KELAR_Amount\", \"U_KELAR_BAmP\", \"U_KELAR_Status\") VALUES (@p0, @p0, @p1, @p2, 0, '0')",

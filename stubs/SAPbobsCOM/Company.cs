@@ -89,8 +89,6 @@ namespace SAPbobsCOM
             errMsg = callaza_i_sLastErrMsg;
         }
 
-        public string GetLastErrorDescription() { return callaza_i_sLastErrMsg; }
-
         /// <summary>Rolls back an open transaction and closes the connection.</summary>
         public void Disconnect()
         {

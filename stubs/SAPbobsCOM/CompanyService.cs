@@ -59,15 +59,14 @@ namespace SAPbobsCOM
 
     /// <summary>
     /// Document series. A series is a row of "NNM1" ("ObjectCode" = document type such as '46',
-    /// "DocSubType" ('--' = none), "Series", "SeriesName", ...). The default of a document type is
+    /// "DocSubType" ('--' = none), "Series", "SeriesName"). The default of a document type is
     /// "ONNM"."DfltSeries"; a user's own default ("NNM2", by "UserSign") takes precedence. The current
     /// user is <see cref="Company.UserSignature"/>. Failures throw an Exception and are recorded as
     /// the company's last error.
     /// </summary>
     public class SeriesService
     {
-        private const string SeriesColumns = "SELECT \"Series\", \"SeriesName\", \"ObjectCode\", \"DocSubType\", \"InitialNum\", \"NextNumber\", \"LastNum\", " +
-                                             "\"BeginStr\", \"EndStr\", \"Locked\", \"Indicator\", \"GroupCode\" FROM \"NNM1\" ";
+        private const string SeriesColumns = "SELECT \"Series\", \"SeriesName\" FROM \"NNM1\" ";
         private readonly Company callaza_i_company;
 
         internal SeriesService(Company company) { callaza_i_company = company; }
@@ -170,16 +169,6 @@ namespace SAPbobsCOM
                 {
                     Series = Convert.ToInt32(r["Series"]),
                     Name = (string)r["SeriesName"] ?? "",
-                    Document = (string)r["ObjectCode"] ?? "",
-                    DocumentSubType = (string)r["DocSubType"] ?? "",
-                    InitialNumber = Convert.ToInt32(r["InitialNum"] ?? 0),
-                    NextNumber = Convert.ToInt32(r["NextNumber"] ?? 0),
-                    LastNumber = Convert.ToInt32(r["LastNum"] ?? 0),
-                    Prefix = (string)r["BeginStr"] ?? "",
-                    Suffix = (string)r["EndStr"] ?? "",
-                    Locked = (string)r["Locked"] == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO,
-                    PeriodIndicator = (string)r["Indicator"] ?? "",
-                    GroupCode = Convert.ToInt32(r["GroupCode"] ?? 0),
                 });
             return list;
         }
@@ -198,18 +187,6 @@ namespace SAPbobsCOM
     public class Series : SeriesNumber
     {
         public string Name { get; set; }
-        /// <summary>Document type ("ObjectCode"), e.g. "46".</summary>
-        public string Document { get; set; }
-        public string DocumentSubType { get; set; }
-        public int InitialNumber { get; set; }
-        public int NextNumber { get; set; }
-        /// <summary>0 when the series has no last number.</summary>
-        public int LastNumber { get; set; }
-        public string Prefix { get; set; }
-        public string Suffix { get; set; }
-        public BoYesNoEnum Locked { get; set; }
-        public string PeriodIndicator { get; set; }
-        public int GroupCode { get; set; }
     }
 
     public class SeriesCollection : IEnumerable
@@ -219,13 +196,6 @@ namespace SAPbobsCOM
         internal SeriesCollection(List<Series> list) { callaza_i_list = list; }
 
         public int Count { get { return callaza_i_list.Count; } }
-
-        public Series Item(int Index)
-        {
-            if (Index < 0 || Index >= callaza_i_list.Count)
-                throw new ArgumentOutOfRangeException(nameof(Index), "No series at position " + Index);
-            return callaza_i_list[Index];
-        }
 
         public IEnumerator GetEnumerator() { return callaza_i_list.GetEnumerator(); }
     }

@@ -33,13 +33,9 @@ namespace SAPbobsCOM
 
         internal Recordset(Company company) { callaza_i_company = company; }
 
-        public int RecordCount { get { return callaza_i_rows.Count; } }
-
         public bool EoF { get { return callaza_i_iPos >= callaza_i_rows.Count; } }
 
         public Fields Fields { get { return callaza_i_fields; } }
-
-        public void MoveFirst() { callaza_i_iPos = 0; }
 
         public void MoveNext() { if (callaza_i_iPos < callaza_i_rows.Count) callaza_i_iPos++; }
 
@@ -102,7 +98,7 @@ namespace SAPbobsCOM
         private object ValueAt(int col)
         {
             if (EoF)
-                throw new InvalidOperationException("Recordset: no current row (EoF); check EoF or RecordCount before reading a value");
+                throw new InvalidOperationException("Recordset: no current row (EoF); check EoF before reading a value");
             object v = callaza_i_rows[callaza_i_iPos][col];
             return v is DBNull || v == null ? DefaultOf(callaza_i_types[col]) : v;
         }

@@ -206,7 +206,6 @@ namespace SAPbobsCOM
     public class UserObjectMD_ChildTables
     {
         internal readonly LineList Lines = new LineList();
-        public int Count { get { return Lines.Rows.Count; } }
         public void Add() { Lines.Add(); }
         public void SetCurrentLine(int LineNum) { Lines.SetCurrentLine(LineNum); }
         public string TableName { get { return Lines.Get<string>("TableName", ""); } set { Lines.Set("TableName", value); } }
@@ -216,7 +215,6 @@ namespace SAPbobsCOM
     public class UserObjectMD_FindColumns
     {
         internal readonly LineList Lines = new LineList();
-        public int Count { get { return Lines.Rows.Count; } }
         public void Add() { Lines.Add(); }
         public void SetCurrentLine(int LineNum) { Lines.SetCurrentLine(LineNum); }
         public string ColumnAlias { get { return Lines.Get<string>("ColumnAlias", ""); } set { Lines.Set("ColumnAlias", value); } }
@@ -226,7 +224,6 @@ namespace SAPbobsCOM
     public class UserObjectMD_FormColumns
     {
         internal readonly LineList Lines = new LineList();
-        public int Count { get { return Lines.Rows.Count; } }
         public void Add() { Lines.Add(); }
         public void SetCurrentLine(int LineNum) { Lines.SetCurrentLine(LineNum); }
         public int SonNumber { get { return Lines.Get("SonNumber", 0); } set { Lines.Set("SonNumber", value); } }
@@ -238,7 +235,6 @@ namespace SAPbobsCOM
     public class UserObjectMD_EnhancedFormColumns
     {
         internal readonly LineList Lines = new LineList();
-        public int Count { get { return Lines.Rows.Count; } }
         public void Add() { Lines.Add(); }
         public void SetCurrentLine(int LineNum) { Lines.SetCurrentLine(LineNum); }
         public int ChildNumber { get { return Lines.Get("ChildNumber", 0); } set { Lines.Set("ChildNumber", value); } }

@@ -55,33 +55,22 @@ INSERT INTO "OCRY" VALUES
 
 -- Users; the DI company signs in as USERID 1 (Company.UserSignature).
 CREATE TABLE "OUSR" (
-    "USERID"    int PRIMARY KEY,
-    "USER_CODE" varchar(25)  NOT NULL UNIQUE,
-    "U_NAME"    varchar(155) NOT NULL DEFAULT '',
-    "SUPERUSER" char(1)      NOT NULL DEFAULT 'N'
+    "USERID" int PRIMARY KEY
 );
-INSERT INTO "OUSR" VALUES (1, 'manager', 'Manager', 'Y');
+INSERT INTO "OUSR" VALUES (1);
 
 -- Document series ("ObjectCode" = document type: '46' outgoing payments, '13' A/R invoices).
 CREATE TABLE "NNM1" (
     "ObjectCode" varchar(20) NOT NULL,
     "Series"     int PRIMARY KEY,
     "SeriesName" varchar(8)  NOT NULL,
-    "InitialNum" int         NOT NULL DEFAULT 1,
-    "NextNumber" int         NOT NULL DEFAULT 1,
-    "LastNum"    int,
-    "BeginStr"   varchar(20) NOT NULL DEFAULT '',   -- prefix
-    "EndStr"     varchar(20) NOT NULL DEFAULT '',   -- suffix
-    "Locked"     char(1)     NOT NULL DEFAULT 'N',
-    "GroupCode"  int         NOT NULL DEFAULT 1,
-    "Indicator"  varchar(10) NOT NULL DEFAULT 'Default',
     "DocSubType" varchar(2)  NOT NULL DEFAULT '--'
 );
-INSERT INTO "NNM1" ("ObjectCode", "Series", "SeriesName", "InitialNum", "NextNumber", "LastNum", "BeginStr") VALUES
-    ('46', 15, 'Primary', 1,      1,      NULL,   ''),
-    ('46', 71, 'PAY2026', 260001, 260001, 269999, 'P'),
-    ('13', 4,  'Primary', 1,      1,      NULL,   ''),
-    ('13', 72, 'INV2026', 260001, 260001, 269999, 'F');
+INSERT INTO "NNM1" ("ObjectCode", "Series", "SeriesName") VALUES
+    ('46', 15, 'Primary'),
+    ('46', 71, 'PAY2026'),
+    ('13', 4,  'Primary'),
+    ('13', 72, 'INV2026');
 
 -- Default series per document type.
 CREATE TABLE "ONNM" (
@@ -101,16 +90,13 @@ CREATE TABLE "NNM2" (
     PRIMARY KEY ("ObjectCode", "DocSubType", "UserSign")
 );
 
--- Payment methods ("Type" 'O' outgoing; the house bank, its account "prefix-number", IBAN, SWIFT and branch).
+-- Payment methods (the house bank, its account "prefix-number", IBAN and SWIFT).
 CREATE TABLE "OPYM" (
     "PayMethCod" varchar(15)  PRIMARY KEY,
-    "Descript"   varchar(100) NOT NULL DEFAULT '',
-    "Type"       char(1)      NOT NULL DEFAULT 'O',
     "BnkDflt"    varchar(30)  NOT NULL DEFAULT '',
     "DflAccount" varchar(50)  NOT NULL DEFAULT '',
     "DflIBAN"    varchar(50)  NOT NULL DEFAULT '',
-    "DflSwift"   varchar(50)  NOT NULL DEFAULT '',
-    "DflBranch"  varchar(50)  NOT NULL DEFAULT ''
+    "DflSwift"   varchar(50)  NOT NULL DEFAULT ''
 );
 
 -- Banks.
@@ -128,7 +114,6 @@ CREATE TABLE "OCRD" (
     "CardName"   varchar(100) NOT NULL DEFAULT '',
     "Address"    varchar(100) NOT NULL DEFAULT '',
     "City"       varchar(100) NOT NULL DEFAULT '',
-    "ZipCode"    varchar(20)  NOT NULL DEFAULT '',
     "Country"    varchar(3)   NOT NULL DEFAULT '',
     "LicTradNum" varchar(32)  NOT NULL DEFAULT ''
 );
@@ -150,7 +135,6 @@ CREATE TABLE "OCRB" (
 -- Currencies ("DocCurrCod" the ISO code).
 CREATE TABLE "OCRN" (
     "CurrCode"   varchar(3)  PRIMARY KEY,
-    "CurrName"   varchar(20) NOT NULL DEFAULT '',
     "DocCurrCod" varchar(3)  NOT NULL DEFAULT ''
 );
 
@@ -167,19 +151,15 @@ DO $$
 DECLARE t text;
 BEGIN
     FOREACH t IN ARRAY ARRAY['OPCH', 'ODPO', 'ORPC', 'OCPI', 'ODRF', 'OINV', 'OCSI', 'ORIN', 'ORCT'] LOOP
-        EXECUTE format('CREATE TABLE %I ("DocEntry" int PRIMARY KEY, "DocNum" int NOT NULL, '
-            '"CardCode" varchar(15) NOT NULL DEFAULT '''', "DocTotal" numeric(19, 6) NOT NULL DEFAULT 0)', t);
+        EXECUTE format('CREATE TABLE %I ("DocEntry" int PRIMARY KEY)', t);
     END LOOP;
     FOREACH t IN ARRAY ARRAY['PCH6', 'CPI6', 'DRF6'] LOOP
-        EXECUTE format('CREATE TABLE %I ("DocEntry" int NOT NULL, "InstlmntID" int NOT NULL, '
-            '"InsTotal" numeric(19, 6) NOT NULL DEFAULT 0, PRIMARY KEY ("DocEntry", "InstlmntID"))', t);
+        EXECUTE format('CREATE TABLE %I ("DocEntry" int NOT NULL, "InstlmntID" int NOT NULL, PRIMARY KEY ("DocEntry", "InstlmntID"))', t);
     END LOOP;
 END $$;
 CREATE TABLE "JDT1" (
     "TransId" int NOT NULL,
     "Line_ID" int NOT NULL,
-    "Debit"   numeric(19, 6) NOT NULL DEFAULT 0,
-    "Credit"  numeric(19, 6) NOT NULL DEFAULT 0,
     PRIMARY KEY ("TransId", "Line_ID")
 );
 

@@ -31,7 +31,6 @@ namespace SAPbouiCOM
     public class Application
     {
         private readonly Dictionary<string, Func<Application, Form>> menus = new Dictionary<string, Func<Application, Form>>();
-        private readonly Queue<int> messageBoxAnswers = new Queue<int>();
 
         internal Application(string companyConnectionString)
         {
@@ -45,13 +44,10 @@ namespace SAPbouiCOM
         /// <summary>Every text shown by MessageBox, in order.</summary>
         public List<string> MessageBoxTexts { get; } = new List<string>();
 
-        /// <summary>Queues the button the next unanswered MessageBox returns (first in, first out).</summary>
-        public void QueueMessageBoxAnswer(int button) { messageBoxAnswers.Enqueue(button); }
-
         public int MessageBox(string text, int defaultBtn = 1, string btn1Caption = "Ok", string btn2Caption = "", string btn3Caption = "")
         {
             MessageBoxTexts.Add(text);
-            return messageBoxAnswers.Count > 0 ? messageBoxAnswers.Dequeue() : defaultBtn;
+            return defaultBtn;
         }
 
         /// <summary>Host side: the form that menu <paramref name="menuUID"/> opens.</summary>
@@ -99,7 +95,6 @@ namespace SAPbouiCOM
     {
         private readonly List<Form> list = new List<Form>();
 
-        public int Count { get { return list.Count; } }
         public Form ActiveForm { get; internal set; }
 
         /// <summary>Opens a form; its TypeCount is how many forms of that TypeEx are then open. It becomes the active form.</summary>
@@ -111,9 +106,6 @@ namespace SAPbouiCOM
             ActiveForm = form;
             return form;
         }
-
-        /// <summary>By UniqueID (string) or 0-based index (int).</summary>
-        public Form Item(object index) { return Lookup.Find(list, index, f => f.UniqueID, "Form"); }
 
         public Form GetFormByTypeAndCount(int type, int count)
         {

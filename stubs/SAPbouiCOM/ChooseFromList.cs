@@ -61,8 +61,6 @@ namespace SAPbouiCOM
 
         internal Conditions() { }
 
-        public int Count { get { return list.Count; } }
-
         /// <summary>Appends an empty condition and returns it.</summary>
         public Condition Add()
         {

@@ -34,7 +34,7 @@ namespace SAPbouiCOM
         internal DBDataSource DBSource { get { return DataBound && TableName != "" ? form.DataSources.DBDataSources.Item(TableName) : null; } }
     }
 
-    /// <summary>Value and String read and write the same text: the bound data source's, or the control's own when unbound.</summary>
+    /// <summary>Value reads and writes a matrix cell's text, or an item's own.</summary>
     public class EditText
     {
         private readonly Form form;
@@ -42,33 +42,22 @@ namespace SAPbouiCOM
         private readonly Action<string> set;
         private string chooseFromListUID = "";
 
-        internal EditText(Form form, DataBind dataBind, Func<string> get, Action<string> set)
+        internal EditText(Form form, Func<string> get, Action<string> set)
         {
             this.form = form;
-            DataBind = dataBind;
             this.get = get;
             this.set = set;
         }
 
-        /// <summary>An item's edit text: bound to a DB data source it shows the first record.</summary>
-        internal EditText(Form form, DataBind dataBind, Action<string> changed) : this(form, dataBind, null, null)
+        /// <summary>An item's edit text: it keeps its own value.</summary>
+        internal EditText(Form form, Action<string> changed) : this(form, null, null)
         {
             string own = "";
-            get = () => dataBind.UserSource != null ? dataBind.UserSource.ValueEx
-                      : dataBind.DBSource != null ? (dataBind.DBSource.Size > 0 ? dataBind.DBSource.GetValue(dataBind.Alias, 0) : "")
-                      : own;
-            set = v =>
-            {
-                if (dataBind.UserSource != null) dataBind.UserSource.ValueEx = v;
-                else if (dataBind.DBSource != null) dataBind.DBSource.SetValue(dataBind.Alias, 0, v);
-                else own = v;
-                changed(v);
-            };
+            get = () => own;
+            set = v => { own = v; changed(v); };
         }
 
-        public DataBind DataBind { get; }
         public string Value { get { return get(); } set { set(value ?? ""); } }
-        public string String { get { return Value; } set { Value = value; } }
 
         /// <summary>The choose-from-list must already be on the form.</summary>
         public string ChooseFromListUID
@@ -90,7 +79,6 @@ namespace SAPbouiCOM
 
     public class Button
     {
-        public string Caption { get; set; } = "";
     }
 
     /// <summary>
@@ -178,12 +166,10 @@ namespace SAPbouiCOM
 
         internal Columns(Form form, Matrix matrix) { this.form = form; this.matrix = matrix; }
 
-        public int Count { get { return list.Count; } }
-
         public Column Add(string uniqueID, BoFormItemTypes type)
         {
             if (list.Any(c => c.UniqueID == uniqueID)) throw new COMException("Column - Already exists [" + uniqueID + "]");
-            var column = new Column(form, matrix, uniqueID, type);
+            var column = new Column(form, matrix, uniqueID);
             list.Add(column);
             return column;
         }
@@ -197,16 +183,14 @@ namespace SAPbouiCOM
 
     public class Column
     {
-        internal Column(Form form, Matrix matrix, string uniqueID, BoFormItemTypes type)
+        internal Column(Form form, Matrix matrix, string uniqueID)
         {
             UniqueID = uniqueID;
-            Type = type;
             DataBind = new DataBind(form);
             Cells = new Cells(form, matrix, this);
         }
 
         public string UniqueID { get; }
-        public BoFormItemTypes Type { get; }
         public string Title { get; set; } = "";
         public DataBind DataBind { get; }
         public Cells Cells { get; }
@@ -219,8 +203,6 @@ namespace SAPbouiCOM
         private readonly Column column;
 
         internal Cells(Form form, Matrix matrix, Column column) { this.form = form; this.matrix = matrix; this.column = column; }
-
-        public int Count { get { return matrix.RowCount; } }
 
         /// <summary>The cell in row <paramref name="row"/> (1-based).</summary>
         public Cell Item(object row)
@@ -235,7 +217,7 @@ namespace SAPbouiCOM
     {
         internal Cell(Form form, Matrix matrix, Column column, int row)
         {
-            Specific = new EditText(form, column.DataBind, () => matrix.GetCell(column, row), v => matrix.SetCell(column, row, v));
+            Specific = new EditText(form, () => matrix.GetCell(column, row), v => matrix.SetCell(column, row, v));
         }
 
         /// <summary>An EditText holding the cell's value.</summary>

@@ -38,8 +38,6 @@ namespace SAPbouiCOM
 
         internal Items(Form form) { this.form = form; }
 
-        public int Count { get { return list.Count; } }
-
         public Item Add(string uniqueID, BoFormItemTypes type)
         {
             if (list.Any(i => i.UniqueID == uniqueID)) throw new COMException("Item - Already exists [" + uniqueID + "]");
@@ -60,12 +58,11 @@ namespace SAPbouiCOM
         internal Item(Form form, string uniqueID, BoFormItemTypes type)
         {
             UniqueID = uniqueID;
-            Type = type;
             switch (type)
             {
                 case BoFormItemTypes.it_EDIT:
                     // Typing into an item that affects the form mode turns an OK form into an update form.
-                    Specific = new EditText(form, new DataBind(form), v => { if (AffectsFormMode && form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE; });
+                    Specific = new EditText(form, v => { if (AffectsFormMode && form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE; });
                     break;
                 case BoFormItemTypes.it_STATIC: Specific = new StaticText(); break;
                 case BoFormItemTypes.it_MATRIX: Specific = new Matrix(form); break;
@@ -74,7 +71,6 @@ namespace SAPbouiCOM
         }
 
         public string UniqueID { get; }
-        public BoFormItemTypes Type { get; }
         /// <summary>The control: EditText, StaticText, Matrix or Button, after the item's type.</summary>
         public object Specific { get; }
         public int Top { get; set; }
@@ -103,12 +99,10 @@ namespace SAPbouiCOM
     {
         private readonly List<UserDataSource> list = new List<UserDataSource>();
 
-        public int Count { get { return list.Count; } }
-
         public UserDataSource Add(string uid, BoDataType dataType, int length = 0)
         {
             if (list.Any(u => u.UID == uid)) throw new COMException("Data source - Already exists [" + uid + "]");
-            var uds = new UserDataSource(uid, dataType, length);
+            var uds = new UserDataSource(uid);
             list.Add(uds);
             return uds;
         }
@@ -125,11 +119,9 @@ namespace SAPbouiCOM
     /// <summary>One value; Value and ValueEx read and write the same text.</summary>
     public class UserDataSource
     {
-        internal UserDataSource(string uid, BoDataType dataType, int length) { UID = uid; DataType = dataType; Length = length; }
+        internal UserDataSource(string uid) { UID = uid; }
 
         public string UID { get; }
-        public BoDataType DataType { get; }
-        public int Length { get; }
         public string ValueEx { get; set; } = "";
         public string Value { get { return ValueEx; } set { ValueEx = value; } }
     }
@@ -137,8 +129,6 @@ namespace SAPbouiCOM
     public class DBDataSources : IEnumerable<DBDataSource>
     {
         private readonly List<DBDataSource> list = new List<DBDataSource>();
-
-        public int Count { get { return list.Count; } }
 
         public DBDataSource Add(string tableName)
         {
@@ -166,16 +156,13 @@ namespace SAPbouiCOM
         internal DBDataSource(string tableName) { TableName = tableName; }
 
         public string TableName { get; }
-        public int Size { get { return records.Count; } }
 
-        /// <summary>Inserts an empty record at <paramref name="recordIndex"/> (0..Size).</summary>
+        /// <summary>Inserts an empty record at <paramref name="recordIndex"/> (0 to the number of records).</summary>
         public void InsertRecord(int recordIndex)
         {
             if (recordIndex < 0 || recordIndex > records.Count) throw new COMException("Record - Invalid index [" + recordIndex + "]");
             records.Insert(recordIndex, new Dictionary<string, string>());
         }
-
-        public void Clear() { records.Clear(); }
 
         /// <summary><paramref name="alias"/> is a field name, or the 0-based position among the fields set so far.</summary>
         public string GetValue(object alias, int recordIndex)
