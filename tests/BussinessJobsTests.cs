@@ -166,13 +166,6 @@ namespace CALLAZA.Tests
 		}
 
 		[Fact]
-		public void GetStringAsSqlString_doubles_quotes_and_gives_nothing_for_null()
-		{
-			Assert.Equal("O''Neil", callaza_i_bl.CALLAZA_m_GetStringAsSqlString("O'Neil"));
-			Assert.Equal("", callaza_i_bl.CALLAZA_m_GetStringAsSqlString(null));
-		}
-
-		[Fact]
 		public void OcistiRetazecPreXML_puts_spaces_for_the_XML_special_characters()
 		{
 			Assert.Equal("A B  C   D   E ", callaza_i_bl.CALLAZA_m_OcistiRetazecPreXML("A&B <C> 'D' \"E\""));

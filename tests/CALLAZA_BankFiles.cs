@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Xunit;
 
 namespace CALLAZA.Tests
 {
@@ -158,6 +160,22 @@ namespace CALLAZA.Tests
 		{
 			return File.ReadAllLines(CALLAZA_p_File, callaza_a_encoding ?? Encoding.UTF8);
 		}
+
+		/// <summary>Writes the file and checks what every format shares: true, the file's name, the message naming it and the series</summary>
+		public static string[] Write(CALLAZA_BankFiles f, string callaza_a_sStrOut, string callaza_a_sName, bool callaza_a_bGrouped = false, string callaza_a_sSpecific = "")
+		{
+			Assert.True(f.CALLAZA_m_Create(callaza_a_sStrOut, callaza_a_bGrouped, callaza_a_sSpecific), string.Join(" | ", f.CALLAZA_p_Messages));
+			Assert.Equal(callaza_a_sName, Path.GetFileName(f.CALLAZA_p_File));
+			Assert.Contains(callaza_a_sName + " of series " + CALLAZA_c_Series, f.CALLAZA_p_Messages.Last());
+			return f.CALLAZA_m_Lines();
+		}
+
+		/// <summary>Amount formats, right-padded or cut text, zero-padded or cut text, yyyyMMdd as ddMMyy</summary>
+		public static string Dot(decimal d) { return d.ToString("0.00", CultureInfo.InvariantCulture); }
+		public static string Cents(decimal d) { return Dot(d).Replace(".", ""); }
+		public static string R(string s, int n) { return s.PadRight(n).Substring(0, n); }
+		public static string Z(string s, int n) { return s.PadLeft(n, '0').Substring(0, n); }
+		public static string Dmy6(string yyyyMMdd) { return yyyyMMdd.Substring(6, 2) + yyyyMMdd.Substring(4, 2) + yyyyMMdd.Substring(2, 2); }
 
 		/// <summary>Rows as template 100 gives them grouped: one per partner and day, amounts summed</summary>
 		public List<CALLAZA_Payment> CALLAZA_m_Grouped()

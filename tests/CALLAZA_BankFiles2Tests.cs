@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using Xunit;
+using static CALLAZA.Tests.CALLAZA_BankFiles;
 
 namespace CALLAZA.Tests
 {
@@ -17,12 +17,7 @@ namespace CALLAZA.Tests
 		private static readonly string callaza_i_sToday = DateTime.Now.ToString("yyyyMMdd");
 		private const string callaza_c_sHouseNo = "2000145399", callaza_c_sHouse16 = "0000192000145399";
 
-		private static string Cents(decimal d) { return Dot(d).Replace(".", ""); }
-		private static string Dot(decimal d) { return d.ToString("0.00", CultureInfo.InvariantCulture); }
-		private static string Dmy6(string ymd) { return ymd.Substring(6, 2) + ymd.Substring(4, 2) + ymd.Substring(2, 2); }
 		private static string Dmy(string ymd, string sep) { return ymd.Substring(6, 2) + sep + ymd.Substring(4, 2) + sep + ymd.Substring(2, 2); }
-		private static string R(string s, int n) { return s.PadRight(n).Substring(0, n); }
-		private static string Z(string s, int n) { return s.PadLeft(n, '0').Substring(0, n); }
 		private static string Pre(string acc) { return acc.Contains("-") ? acc.Split('-')[0] : ""; }
 		private static string No(string acc) { return acc.Split('-').Last(); }
 		private static string Av(CALLAZA_Payment p) { return p.Avizo != "" ? p.Avizo : p.VarSym; }
@@ -34,15 +29,6 @@ namespace CALLAZA.Tests
 		private static string[] BP(CALLAZA_BankFiles f, CALLAZA_Payment p) { return p.CardCode == f.CALLAZA_p_Partner1[0] ? f.CALLAZA_p_Partner1 : f.CALLAZA_p_Partner2; }
 		private static string BankName(string[] bp) { return bp[7] == "0100" ? "Komercni banka" : bp[7] == "2010" ? "Fio banka" : "UniCredit Bank Austria"; }
 		private static string Country(string[] bp) { return bp[5] == "CZ" ? "Czech Republic" : "Austria"; }
-
-		/// <summary>Writes the file and checks what every format shares: true, the file's name, the message naming it and the series</summary>
-		private static string[] Write(CALLAZA_BankFiles f, string callaza_a_sStrOut, string callaza_a_sName, string callaza_a_sSpecific = "")
-		{
-			Assert.True(f.CALLAZA_m_Create(callaza_a_sStrOut, false, callaza_a_sSpecific), string.Join(" | ", f.CALLAZA_p_Messages));
-			Assert.Equal(callaza_a_sName, Path.GetFileName(f.CALLAZA_p_File));
-			Assert.Contains(callaza_a_sName + " of series " + CALLAZA_BankFiles.CALLAZA_c_Series, f.CALLAZA_p_Messages.Last());
-			return f.CALLAZA_m_Lines();
-		}
 
 		[Fact]
 		public void A01O_ABO_one_block_per_due_date()
@@ -221,7 +207,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				string[] l = Write(f, "C04O", "LCY-ACME-" + callaza_i_sToday + "-01.txt", "ACME");
+				string[] l = Write(f, "C04O", "LCY-ACME-" + callaza_i_sToday + "-01.txt", false, "ACME");
 				List<CALLAZA_Payment> r = f.CALLAZA_p_Rows;
 				string q = "\",\"";
 				Assert.Equal(r.Select((p, i) => "1,\"" + (i + 1).ToString("000") + q + callaza_c_sHouseNo + q + (p.Avizo != "" ? Z(p.VarSym, 10) : "") + q + p.Due.Substring(6) + p.Due.Substring(4, 2)
@@ -235,7 +221,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(true))
 			{
-				string[] l = Write(f, "C05O", "FCY-ACME-" + callaza_i_sToday + "-01.txt", "ACME");
+				string[] l = Write(f, "C05O", "FCY-ACME-" + callaza_i_sToday + "-01.txt", false, "ACME");
 				List<CALLAZA_Payment> r = f.CALLAZA_p_Rows;
 				string q = "\",\"";
 				Assert.Equal(r.Select((p, i) =>

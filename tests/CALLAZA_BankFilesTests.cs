@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static CALLAZA.Tests.CALLAZA_BankFiles;
 
 namespace CALLAZA.Tests
 {
@@ -15,31 +15,17 @@ namespace CALLAZA.Tests
 	{
 		private static readonly string callaza_i_sToday = DateTime.Now.ToString("yyyyMMdd");
 
-		private static string Cents(decimal d) { return d.ToString("0.00", CultureInfo.InvariantCulture).Replace(".", ""); }
-		private static string Dot(decimal d) { return d.ToString("0.00", CultureInfo.InvariantCulture); }
+		private static readonly string callaza_i_sTxt = callaza_i_sToday.Substring(2) + "001.txt";
+
 		private static string Comma(decimal d) { return Dot(d).Replace(".", ","); }
 		private static string Ymd6(string yyyyMMdd) { return yyyyMMdd.Substring(2); }
-		private static string Dmy6(string yyyyMMdd) { return yyyyMMdd.Substring(6, 2) + yyyyMMdd.Substring(4, 2) + yyyyMMdd.Substring(2, 2); }
-		private static string R(string s, int n) { return s.PadRight(n).Substring(0, n); }
-		private static string Z(string s, int n) { return s.PadLeft(n, '0').Substring(0, n); }
-
-		/// <summary>Writes the file and checks what every format shares: true, the file named by date and counter, the message</summary>
-		private static string[] Write(CALLAZA_BankFiles f, string callaza_a_sStrOut, string callaza_a_sExt, bool callaza_a_bGrouped = false)
-		{
-			Assert.True(f.CALLAZA_m_Create(callaza_a_sStrOut, callaza_a_bGrouped), string.Join(" | ", f.CALLAZA_p_Messages));
-			string callaza_l_sName = Path.GetFileName(f.CALLAZA_p_File);
-			Assert.Matches("^" + Ymd6(callaza_i_sToday) + "0+1" + callaza_a_sExt.Replace(".", "\\.") + "$", callaza_l_sName);
-			Assert.Contains(callaza_l_sName, f.CALLAZA_p_Messages.Last());
-			Assert.Contains(CALLAZA_BankFiles.CALLAZA_c_Series, f.CALLAZA_p_Messages.Last());
-			return f.CALLAZA_m_Lines();
-		}
 
 		[Fact]
 		public void K01O_KM_one_block_per_due_date()
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				string[] l = Write(f, "K01O", ".txt");
+				string[] l = Write(f, "K01O", callaza_i_sTxt);
 				List<CALLAZA_Payment> r = f.CALLAZA_p_Rows;
 				Assert.StartsWith("UHL1" + Dmy6(callaza_i_sToday) + R(CALLAZA_BankFiles.CALLAZA_c_CompanyName, 20) + Z(CALLAZA_BankFiles.CALLAZA_c_CompanyId, 10) + "001999", l[0]);
 				Assert.Equal("1 1501 001000 0100", l[1]);
@@ -59,7 +45,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				string[] l = Write(f, "G01O", ".txt");
+				string[] l = Write(f, "G01O", callaza_i_sTxt);
 				Assert.Equal(3, l.Length);
 				for (int i = 0; i < 3; i++)
 				{
@@ -80,7 +66,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(true))
 			{
-				string[] l = Write(f, callaza_a_sStrOut, ".txt");
+				string[] l = Write(f, callaza_a_sStrOut, callaza_i_sTxt);
 				Assert.Equal(3, l.Length);
 				bool g04 = callaza_a_sStrOut == "G04O";
 				for (int i = 0; i < 3; i++)
@@ -107,7 +93,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				string[] l = Write(f, "V01O", ".txt");
+				string[] l = Write(f, "V01O", callaza_i_sTxt);
 				Assert.Equal(3, l.Length);
 				for (int i = 0; i < 3; i++)
 				{
@@ -124,7 +110,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(true))
 			{
-				string[] l = Write(f, "V02O", ".txt");
+				string[] l = Write(f, "V02O", callaza_i_sTxt);
 				Assert.Equal(3, l.Length);
 				for (int i = 0; i < 3; i++)
 				{
@@ -151,7 +137,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				string[] l = Write(f, callaza_a_sStrOut, callaza_a_sExt);
+				string[] l = Write(f, callaza_a_sStrOut, Ymd6(callaza_i_sToday) + "01" + callaza_a_sExt);
 				List<string[]> rec = Records(l, "HD:");
 				Assert.Equal(3, rec.Count);
 				bool sk = callaza_a_sStrOut == "M03O";
@@ -177,7 +163,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(true))
 			{
-				string[] l = Write(f, callaza_a_sStrOut, callaza_a_sExt, true);
+				string[] l = Write(f, callaza_a_sStrOut, Ymd6(callaza_i_sToday) + "01" + callaza_a_sExt, true);
 				List<CALLAZA_Payment> g = f.CALLAZA_m_Grouped();
 				Assert.Equal(":02:" + R(Comma(g.Sum(r => r.Amount)), 17), l[2]);
 				Assert.Equal(":03:00002", l[3]);
@@ -203,7 +189,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				string[] l = Write(f, "G01O", ".txt", true);
+				string[] l = Write(f, "G01O", callaza_i_sTxt, true);
 				List<CALLAZA_Payment> g = f.CALLAZA_m_Grouped();
 				Assert.Equal(2, l.Length);
 				for (int i = 0; i < 2; i++)
@@ -216,7 +202,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles())
 			{
-				Write(f, "K01O", ".txt");
+				Write(f, "K01O", callaza_i_sTxt);
 				string callaza_l_sFirst = Path.GetFileName(f.CALLAZA_p_File);
 				Assert.EndsWith("The documents were marked as paid and the batch was saved as finished.", f.CALLAZA_p_Messages.Last());
 				CALLAZA_TestCompany c = f.CALLAZA_p_Company;
@@ -237,7 +223,7 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(false, "PPL"))
 			{
-				Write(f, "V01O", ".txt");
+				Write(f, "V01O", callaza_i_sTxt);
 				Assert.EndsWith("The payment orders were marked as sent and the batch was saved as finished.", f.CALLAZA_p_Messages.Last());
 				Assert.Equal(3L, Convert.ToInt64(f.CALLAZA_p_Company.CALLAZA_m_Scalar("SELECT COUNT(*) FROM \"@KELAR_BAPPL\" WHERE \"U_KELAR_Series\" = @p0 AND \"U_KELAR_Status\" = '1' "
 					+ "AND \"U_KELAR_BAmP\" = \"U_KELAR_Amount\"", CALLAZA_BankFiles.CALLAZA_c_Series)));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -17,7 +16,6 @@ namespace CALLAZA.Base.Bussiness
 	{
 		#region Deklarace promennych
 		private CALLAZA.Base.AddOn.CALLAZA_AddOn callaza_i_clsAddOn = null;
-		private static readonly Dictionary<string, XmlDocument> callaza_i_dicSqlFiles = new Dictionary<string, XmlDocument>();
 		#endregion
 
 		#region Konstruktor
@@ -43,17 +41,7 @@ namespace CALLAZA.Base.Bussiness
 		/// </summary>
 		public string CALLAZA_m_GetSelectFromXml(string callaza_a_sFilePath, int callaza_a_iNumber)
 		{
-			XmlDocument callaza_l_xmlDoc;
-			lock (callaza_i_dicSqlFiles)
-			{
-				if (!callaza_i_dicSqlFiles.TryGetValue(callaza_a_sFilePath, out callaza_l_xmlDoc))
-				{
-					callaza_l_xmlDoc = new XmlDocument();
-					callaza_l_xmlDoc.Load(callaza_a_sFilePath);
-					callaza_i_dicSqlFiles[callaza_a_sFilePath] = callaza_l_xmlDoc;
-				}
-			}
-			XmlNode callaza_l_xmlSelect = callaza_l_xmlDoc.SelectSingleNode("/Selects/Select[@number='" + callaza_a_iNumber + "']");
+			XmlNode callaza_l_xmlSelect = CALLAZA_Lang.CALLAZA_m_LoadXml(callaza_a_sFilePath).SelectSingleNode("/Selects/Select[@number='" + callaza_a_iNumber + "']");
 			return callaza_l_xmlSelect == null ? "" : callaza_l_xmlSelect.InnerText.Trim();
 		}
 
