@@ -170,12 +170,13 @@ namespace CALLAZA.Tests
 			return f.CALLAZA_m_Lines();
 		}
 
-		/// <summary>Amount formats, right-padded or cut text, zero-padded or cut text, yyyyMMdd as ddMMyy</summary>
+		/// <summary>Amount formats, right-padded or cut text, zero-padded or cut text, yyyyMMdd as dd MM yy with a separator or none</summary>
 		public static string Dot(decimal d) { return d.ToString("0.00", CultureInfo.InvariantCulture); }
 		public static string Cents(decimal d) { return Dot(d).Replace(".", ""); }
 		public static string R(string s, int n) { return s.PadRight(n).Substring(0, n); }
 		public static string Z(string s, int n) { return s.PadLeft(n, '0').Substring(0, n); }
-		public static string Dmy6(string yyyyMMdd) { return yyyyMMdd.Substring(6, 2) + yyyyMMdd.Substring(4, 2) + yyyyMMdd.Substring(2, 2); }
+		public static string Dmy(string yyyyMMdd, string sep) { return yyyyMMdd.Substring(6, 2) + sep + yyyyMMdd.Substring(4, 2) + sep + yyyyMMdd.Substring(2, 2); }
+		public static string Dmy6(string yyyyMMdd) { return Dmy(yyyyMMdd, ""); }
 
 		/// <summary>Rows as template 100 gives them grouped: one per partner and day, amounts summed</summary>
 		public List<CALLAZA_Payment> CALLAZA_m_Grouped()

@@ -17,7 +17,6 @@ namespace CALLAZA.Tests
 		private static readonly string callaza_i_sToday = DateTime.Now.ToString("yyyyMMdd");
 		private const string callaza_c_sHouseNo = "2000145399", callaza_c_sHouse16 = "0000192000145399";
 
-		private static string Dmy(string ymd, string sep) { return ymd.Substring(6, 2) + sep + ymd.Substring(4, 2) + sep + ymd.Substring(2, 2); }
 		private static string Pre(string acc) { return acc.Contains("-") ? acc.Split('-')[0] : ""; }
 		private static string No(string acc) { return acc.Split('-').Last(); }
 		private static string Av(CALLAZA_Payment p) { return p.Avizo != "" ? p.Avizo : p.VarSym; }
