@@ -68,16 +68,21 @@ namespace CALLAZA.Tests
 		{
 			using (CALLAZA_BankFiles f = new CALLAZA_BankFiles(true))
 			{
+				// The second partner's bank has no street: its tag 11 block still has four lines, the last one empty
+				f.CALLAZA_p_Company.CALLAZA_m_Exec("UPDATE \"OCRB\" SET \"Street\" = '' WHERE \"CardCode\" = @p0", f.CALLAZA_p_Partner2[0]);
 				string[] l = Write(f, "C02O", callaza_i_sToday.Substring(2) + "01.IMP");
 				Assert.Equal(f.CALLAZA_p_Rows.SelectMany(p =>
 				{
 					string[] bp = BP(f, p);
+					string[] bank = bp == f.CALLAZA_p_Partner1 ? new[] { BankName(bp), bp[12], bp[3], bp[5] } : new[] { BankName(bp), bp[3], bp[5], "" };
 					return new[]
 					{
 						"0", "CITIBANK BRATISLAVA", "1", "TT", "3", p.CardCode, "4", p.DocCur, "5", Dot(p.Amount), "6", Dmy(p.Due, "/"), "7", callaza_c_sHouseNo,
-						"8", p.IBAN, "9", p.CardName, "10", bp[2], bp[3], bp[5], "11", BankName(bp), bp[12], bp[3], bp[5],
+						"8", p.IBAN, "9", p.CardName, "10", bp[2], bp[3], bp[5], "11"
+					}.Concat(bank).Concat(new[]
+					{
 						"13", "N", "15", p.Charges, "16", "4", "17", p.DocNum, "18", Av(p), "19", p.Pozn, "20", Cs3(p), "21", "IS", "22", bp[10], "-1"
-					};
+					});
 				}), l);
 			}
 		}

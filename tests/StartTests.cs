@@ -77,8 +77,8 @@ namespace CALLAZA.Tests
 		public void ReadStandardMessages_and_ManualSeriesName_give_the_texts_of_the_messages_file()
 		{
 			CALLAZA.BANKA.CALLAZA_Bussiness callaza_l_bl = callaza_i_company.CALLAZA_p_Bussiness;
-			Assert.Equal(new[] { "End of file", "Yes", "No", "OK", "Cancel", "Continue" },
-				new[] { callaza_l_bl.CALLAZA_p_MessageEOF, callaza_l_bl.CALLAZA_p_MessageYes, callaza_l_bl.CALLAZA_p_MessageNo,
+			Assert.Equal(new[] { "Beginning of file", "End of file", "Yes", "No", "OK", "Cancel", "Continue" },
+				new[] { callaza_l_bl.CALLAZA_p_MessageBOF, callaza_l_bl.CALLAZA_p_MessageEOF, callaza_l_bl.CALLAZA_p_MessageYes, callaza_l_bl.CALLAZA_p_MessageNo,
 					callaza_l_bl.CALLAZA_p_MessageOK, callaza_l_bl.CALLAZA_p_MessageCancel, callaza_l_bl.CALLAZA_p_MessageContinue });
 			Assert.Equal("Manual", callaza_l_bl.CALLAZA_m_ManualSeriesName());
 		}

@@ -1566,7 +1566,7 @@ namespace CALLAZA.Base.DBGenerSql
             string l_sName = string.Empty;
             string l_sSQLCommand = string.Empty;
             string l_sCommand = string.Empty;
-            string l_sSet = "EXEC ('SET ANSI_NULLS ON')";
+            string l_sSet = "SET ANSI_NULLS ON";
             string l_sDropP = "DROP PROCEDURE [dbo].[callaza_parameter]";
             string l_sDropF = "DROP FUNCTION [dbo].[callaza_parameter]";
             // For an index the drop needs the owning table, which comes as "table.index". The

@@ -79,7 +79,7 @@ namespace CALLAZA.BANKA
         /// Marks every document linked to the series as paid and records the output file on the
         /// batch, all inside one DI API transaction. PLN updates the document types listed below,
         /// PPL uses a single statement, and any other value updates only the batch row. Returns
-        /// false on any failure, after rolling back and deleting the batch rows.
+        /// false on any failure, after showing its message, rolling back and deleting the batch rows.
         /// </summary>
         bool CALLAZA_m_SaveFinished(string a_sTypPlatby
                                 , string callaza_a_sSeries
@@ -204,8 +204,9 @@ namespace CALLAZA.BANKA
                 CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_Commit);
                 bRetVal = true;
             }
-            catch
+            catch (Exception ex)
             {
+                CALLAZA_p_SboApplication.MessageBox(ex.Message, 1, "", "", "");
                 try
                 {
                     // EndTransaction is called only when a transaction is still open, since the

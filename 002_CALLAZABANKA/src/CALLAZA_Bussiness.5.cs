@@ -189,8 +189,7 @@ namespace CALLAZA.BANKA
                 string callaza_l_CompName, callaza_l_CompStreet, callaza_l_CompCity;
                 CALLAZA_m_GetCompanyAddresses(out callaza_l_CompName, out callaza_l_CompStreet, out callaza_l_CompCity, false);
                 // Company name, street and city are upper-cased and forced to exactly 35
-                // characters by padding and then cutting, so the emptiness checks below only
-                // succeed if padding produced an empty string, which it never does.
+                // characters by padding and then cutting; the checks below skip blank ones.
                 callaza_l_CompName = callaza_l_CompName.ToUpper().PadRight(35, ' ').Substring(0, 35);
                 callaza_l_CompStreet = callaza_l_CompStreet.ToUpper().PadRight(35, ' ').Substring(0, 35);
                 callaza_l_CompCity = callaza_l_CompCity.ToUpper().PadRight(35, ' ').Substring(0, 35);
@@ -283,17 +282,17 @@ namespace CALLAZA.BANKA
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     // The three address lines are indented by three spaces as continuation lines
                     // of DI.
-                    if (callaza_l_CompName != "")
+                    if (callaza_l_CompName.Trim() != "")
                     {
                         callaza_l_sLine = "   " + callaza_l_CompName;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
-                    if (callaza_l_CompStreet != "")
+                    if (callaza_l_CompStreet.Trim() != "")
                     {
                         callaza_l_sLine = "   " + callaza_l_CompStreet;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
-                    if (callaza_l_CompCity != "")
+                    if (callaza_l_CompCity.Trim() != "")
                     {
                         callaza_l_sLine = "   " + callaza_l_CompCity;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
@@ -1011,12 +1010,12 @@ namespace CALLAZA.BANKA
                     if (callaza_l_dtrRow["Pozn"].ToString() != "")
                     {
                         // The note takes priority over the variable symbol; either one is padded
-                        // to at least 35 characters but not cut.
-                        callaza_l_sTmp = callaza_l_dtrRow["Pozn"].ToString().PadRight(35, ' ');
+                        // and cut to 35 characters.
+                        callaza_l_sTmp = callaza_l_dtrRow["Pozn"].ToString().PadRight(35, ' ').Substring(0, 35);
                     }
                     else
                     {
-                        callaza_l_sTmp = callaza_l_dtrRow["VarSym"].ToString().PadRight(35, ' ');
+                        callaza_l_sTmp = callaza_l_dtrRow["VarSym"].ToString().PadRight(35, ' ').Substring(0, 35);
                     }
                     callaza_l_sLine = callaza_l_sTmp;
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));

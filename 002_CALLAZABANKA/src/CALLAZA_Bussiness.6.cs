@@ -502,12 +502,11 @@ namespace CALLAZA.BANKA {
                     callaza_l_sTemp = callaza_l_sIntTemp;
                     callaza_l_clsDatFile.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sTemp, ""));
 
-                    // Pozn, or VarSym when Pozn is empty, is padded to 35 characters but not cut,
-                    // so longer text is written in full.
+                    // Pozn, or VarSym when Pozn is empty, is padded and cut to 35 characters.
                     if (callaza_l_clsRowc_11["Pozn"].ToString() != "") {
-                        callaza_l_sIntTemp = callaza_l_clsRowc_11["Pozn"].ToString().PadRight(35, ' ');
+                        callaza_l_sIntTemp = callaza_l_clsRowc_11["Pozn"].ToString().PadRight(35, ' ').Substring(0, 35);
                     } else {
-                        callaza_l_sIntTemp = callaza_l_clsRowc_11["VarSym"].ToString().PadRight(35, ' ');
+                        callaza_l_sIntTemp = callaza_l_clsRowc_11["VarSym"].ToString().PadRight(35, ' ').Substring(0, 35);
                     }                                        
                     callaza_l_sTemp = callaza_l_sIntTemp;
                     callaza_l_clsDatFile.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sTemp, ""));
@@ -638,10 +637,8 @@ namespace CALLAZA.BANKA {
                 
                 callaza_l_sTemp = callaza_l_sTemp + callaza_l_sIntTemp;
                 CALLAZA_m_GetAdminInfo("CompanyName", ref callaza_l_sIntTemp);
-                // "@" is removed after the name is cut to 20 characters. A name containing "@"
-                // therefore yields a field shorter than 20, one character less for each "@"
-                // removed.
-                callaza_l_sIntTemp = callaza_l_sIntTemp.PadRight(20, ' ').Substring(0, 20).ToUpper().Replace("@", "");
+                // "@" is removed before the name is padded and cut, so the field stays 20 characters.
+                callaza_l_sIntTemp = callaza_l_sIntTemp.Replace("@", "").PadRight(20, ' ').Substring(0, 20).ToUpper();
                 
                 callaza_l_sTemp = callaza_l_sTemp + callaza_l_sIntTemp;
                 CALLAZA_m_GetAdminInfo("AdditionalIdNumber", ref callaza_l_sIntTemp);  

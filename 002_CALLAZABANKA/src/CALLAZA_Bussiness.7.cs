@@ -652,10 +652,9 @@ namespace CALLAZA.BANKA
                     callaza_l_sTemp = "11";
                     callaza_l_w.WriteLine(callaza_l_sTemp);
 
-                    // The bank block counts the same way but has four fields. With none filled it
-                    // gets three empty lines, and with three filled it has three lines. Only when
-                    // all four are filled does it reach four lines.
-                    callaza_l_iLoop = 1;
+                    // The bank block has four fields, so its count starts one lower and every
+                    // record gets exactly four value lines after tag 11.
+                    callaza_l_iLoop = 0;
                     // nazov banky
                     callaza_l_sDate =
                         callaza_l_htBPBankInfo["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();

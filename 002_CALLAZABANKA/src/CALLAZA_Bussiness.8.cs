@@ -482,6 +482,9 @@ namespace CALLAZA.BANKA
                         case "SHA":
                             sVal = "3";
                             break;
+                        default:
+                            sVal = "";
+                            break;
                     }
                     sOut = sOut + sVal + sComma;
                     // BENEF_ACCNO
@@ -513,7 +516,7 @@ namespace CALLAZA.BANKA
                     // MIS_INFO_4
                     sOut = sOut + sChar + "" + sChar + sComma;
                     // NOTE_TO_RECV
-                    sOut = sOut + sChar + row["Pozn"].ToString() + sChar + sComma;
+                    sOut = sOut + sChar + row["Pozn"].ToString().Replace(sChar, sChar + sChar) + sChar + sComma;
                     // BENEF_UID
                     sOut = sOut + sChar + "" + sChar;
 
