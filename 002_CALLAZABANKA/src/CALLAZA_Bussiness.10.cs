@@ -140,9 +140,12 @@ namespace CALLAZA.BANKA
             }
             finally
             {
-                // Only the last data source assigned to this variable is released here.
                 if (callaza_a_sboMatrixColumns != null)
                 {
+                    // Each mapped column was fetched from the collection and is released with it.
+                    foreach (object callaza_l_oColumn in g_alMcolumns)
+                        if (Marshal.IsComObject(callaza_l_oColumn))
+                            Marshal.ReleaseComObject(callaza_l_oColumn);
                     if (Marshal.IsComObject(callaza_a_sboMatrixColumns))
                         Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
                     callaza_a_sboMatrixColumns = null;
@@ -150,8 +153,10 @@ namespace CALLAZA.BANKA
 
                 if (callaza_a_sboDataSource != null)
                 {
-                    if (Marshal.IsComObject(callaza_a_sboDataSource))
-                        Marshal.ReleaseComObject(callaza_a_sboDataSource);
+                    // Every data source fetched is in the list, this variable's among them.
+                    foreach (object callaza_l_oSource in g_alDatasources)
+                        if (Marshal.IsComObject(callaza_l_oSource))
+                            Marshal.ReleaseComObject(callaza_l_oSource);
                     callaza_a_sboDataSource = null;
                 }
 
@@ -276,6 +281,10 @@ namespace CALLAZA.BANKA
             {
                 if (callaza_a_sboMatrixColumns != null)
                 {
+                    // Each mapped column was fetched from the collection and is released with it.
+                    foreach (object callaza_l_oColumn in g_alMcolumns)
+                        if (Marshal.IsComObject(callaza_l_oColumn))
+                            Marshal.ReleaseComObject(callaza_l_oColumn);
                     if (Marshal.IsComObject(callaza_a_sboMatrixColumns))
                         Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
                     callaza_a_sboMatrixColumns = null;
@@ -283,8 +292,10 @@ namespace CALLAZA.BANKA
 
                 if (callaza_a_sboDataSource != null)
                 {
-                    if (Marshal.IsComObject(callaza_a_sboDataSource))
-                        Marshal.ReleaseComObject(callaza_a_sboDataSource);
+                    // Every data source fetched is in the list, this variable's among them.
+                    foreach (object callaza_l_oSource in g_alDatasources)
+                        if (Marshal.IsComObject(callaza_l_oSource))
+                            Marshal.ReleaseComObject(callaza_l_oSource);
                     callaza_a_sboDataSource = null;
                 }
 
