@@ -278,8 +278,7 @@ namespace CALLAZA.Base.DBGenerSql
 
                         callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                         callaza_l_lInc = callaza_a_iIncrementCount;
-                        CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                        CALLAZA_m_OnInserting(EventArgs);
+                        CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                     }
                 }
             }
@@ -460,8 +459,7 @@ namespace CALLAZA.Base.DBGenerSql
 
                                 callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                                 callaza_l_lInc = callaza_a_iIncrementCount;
-                                CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                                CALLAZA_m_OnInserting(EventArgs);
+                                CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                             }
                         }
                     }
@@ -500,8 +498,7 @@ namespace CALLAZA.Base.DBGenerSql
                 if (callaza_a_sTableName.IndexOf(callaza_i_sPrefixNamespace) != -1 ||
                    (callaza_i_sPrefixNamespace2 != "" && callaza_a_sTableName.IndexOf(callaza_i_sPrefixNamespace2) != -1))
                 {
-                    string l_sFormattedTableName = "@" + callaza_a_sTableName;
-                    callaza_a_sboUserFieldsMD.TableName = l_sFormattedTableName;
+                    callaza_a_sboUserFieldsMD.TableName = "@" + callaza_a_sTableName;
                 }
                 else
                     callaza_a_sboUserFieldsMD.TableName = callaza_a_sTableName;
@@ -1335,8 +1332,7 @@ namespace CALLAZA.Base.DBGenerSql
                         }
                         callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                         callaza_l_lInc = callaza_a_iIncrementCount;
-                        CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                        CALLAZA_m_OnInserting(EventArgs);
+                        CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                     }
                 }
             }
@@ -1351,8 +1347,7 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sName + callaza_i_sDistance + callaza_i_sGenChyba, callaza_i_sDistance);
                     callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                     callaza_l_lInc = callaza_a_iIncrementCount;
-                    CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                    CALLAZA_m_OnInserting(EventArgs);
+                    CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                 }
 
                 callaza_a_sErrorMessage = ex.Message;
@@ -1394,31 +1389,30 @@ namespace CALLAZA.Base.DBGenerSql
                     }
 
                     l_sSelect = "uid='" + i + "'";
-                    DataRow[] callaza_drStored = callaza_a_dsClassDataset.Tables["function"].Select(l_sSelect);
+                    DataRow[] callaza_drFunctions = callaza_a_dsClassDataset.Tables["function"].Select(l_sSelect);
 
-                    l_sName = callaza_drStored[0]["name"].ToString();
-                    l_sContent = callaza_drStored[0]["content"].ToString();
+                    l_sName = callaza_drFunctions[0]["name"].ToString();
+                    l_sContent = callaza_drFunctions[0]["content"].ToString();
                     callaza_l_sNextMessage = l_sName;
 
                     l_bCreate = true;
 
                     if (callaza_a_dsClassDataset.Tables["function"].Columns.Contains(l_sCLCreateField))
                     {
-                        if (callaza_drStored[0][l_sCLCreateField].ToString().ToUpper() == "NO")
+                        if (callaza_drFunctions[0][l_sCLCreateField].ToString().ToUpper() == "NO")
                             l_bCreate = false;
                     }
 
                     if (l_bCreate)
                     {
-                        if (callaza_drStored.Length > 0)
+                        if (callaza_drFunctions.Length > 0)
                         {
                             this.CALLAZA_m_CreateDBObject("F", l_sName, l_sContent, "");
                             callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sName + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
                         }
                         callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                         callaza_l_lInc = callaza_a_iIncrementCount;
-                        CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                        CALLAZA_m_OnInserting(EventArgs);
+                        CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                     }
                 }
             }
@@ -1430,8 +1424,7 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sName + callaza_i_sDistance + callaza_i_sGenChyba, callaza_i_sDistance);
                     callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                     callaza_l_lInc = callaza_a_iIncrementCount;
-                    CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                    CALLAZA_m_OnInserting(EventArgs);
+                    CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                 }
 
                 callaza_a_sErrorMessage = ex.Message;
@@ -1485,8 +1478,7 @@ namespace CALLAZA.Base.DBGenerSql
 
                     callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                     callaza_l_lInc = callaza_a_iIncrementCount;
-                    CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                    CALLAZA_m_OnInserting(EventArgs);
+                    CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                 }
             }
             catch (Exception ex)
@@ -1497,8 +1489,7 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sName + callaza_i_sDistance + callaza_i_sGenChyba, callaza_i_sDistance);
                     callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                     callaza_l_lInc = callaza_a_iIncrementCount;
-                    CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                    CALLAZA_m_OnInserting(EventArgs);
+                    CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                 }
 
                 callaza_a_sErrorMessage = ex.Message;
@@ -1659,31 +1650,30 @@ namespace CALLAZA.Base.DBGenerSql
                     }
 
                     l_sSelect = "uid='" + i + "'";
-                    DataRow[] callaza_drStored = callaza_a_dsClassDataset.Tables["view"].Select(l_sSelect);
+                    DataRow[] callaza_drViews = callaza_a_dsClassDataset.Tables["view"].Select(l_sSelect);
 
-                    l_sName = callaza_drStored[0]["name"].ToString();
-                    l_sContent = callaza_drStored[0]["content"].ToString();
+                    l_sName = callaza_drViews[0]["name"].ToString();
+                    l_sContent = callaza_drViews[0]["content"].ToString();
                     callaza_l_sNextMessage = l_sName;
 
                     l_bCreate = true;
 
                     if (callaza_a_dsClassDataset.Tables["view"].Columns.Contains(l_sCLCreateField))
                     {
-                        if (callaza_drStored[0][l_sCLCreateField].ToString().ToUpper() == "NO")
+                        if (callaza_drViews[0][l_sCLCreateField].ToString().ToUpper() == "NO")
                             l_bCreate = false;
                     }
 
                     if (l_bCreate)
                     {
-                        if (callaza_drStored.Length > 0)
+                        if (callaza_drViews.Length > 0)
                         {
                             this.CALLAZA_m_CreateDBObject("V", l_sName, l_sContent, "");
                             callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sName + callaza_i_sDistance + callaza_i_sGenOK, callaza_i_sDistance);
                         }
                         callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                         callaza_l_lInc = callaza_a_iIncrementCount;
-                        CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                        CALLAZA_m_OnInserting(EventArgs);
+                        CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                     }
                 }
             }
@@ -1695,8 +1685,7 @@ namespace CALLAZA.Base.DBGenerSql
                     callaza_l_sCurrentInsertingMessage = CALLAZA_UpgradeLog.CALLAZA_m_AlignMessage(callaza_i_swLog, callaza_i_clsAddOn, callaza_i_iProcessMessageWidth, l_sName + callaza_i_sDistance + callaza_i_sGenChyba, callaza_i_sDistance);
                     callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                     callaza_l_lInc = callaza_a_iIncrementCount;
-                    CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                    CALLAZA_m_OnInserting(EventArgs);
+                    CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                 }
 
                 callaza_a_sErrorMessage = ex.Message;
@@ -2306,8 +2295,7 @@ namespace CALLAZA.Base.DBGenerSql
 
                     callaza_a_iIncrementCount = callaza_a_iIncrementCount + 1;
                     callaza_l_lInc = callaza_a_iIncrementCount;
-                    CALLAZA_InsertingEventArgs EventArgs = new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage);
-                    CALLAZA_m_OnInserting(EventArgs);
+                    CALLAZA_m_OnInserting(new CALLAZA_InsertingEventArgs(callaza_l_lMax, callaza_l_lInc, callaza_l_sNextMessage, callaza_l_sCurrentInsertingMessage));
                 }
             }
             catch (Exception ex)
