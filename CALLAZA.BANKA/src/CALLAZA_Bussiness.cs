@@ -50,7 +50,7 @@ namespace CALLAZA.BANKA
 		private string callaza_i_sSelectBPInfo         = "";
 		private string callaza_i_sSelectUpdateJDT1     = "";
 		private string callaza_i_sSelectUpdatePayment  = "";
-		private string callaza_i_sSelecISOCurrCod      = "";
+		private string callaza_i_sSelectISOCurrCod     = "";
 		private string callaza_i_sSelectUpdateDoc6     = "";
 		private string callaza_i_sSelectUpdatePPL      = "";
 		private string callaza_i_sSelectPLPR_01        = "";
@@ -78,7 +78,7 @@ namespace CALLAZA.BANKA
         /// <summary>
         /// Konstruktor objektu
         /// </summary>
-        public CALLAZA_Bussiness(CALLAZA_AddOn callaza_a_clsAddOn) : base(callaza_a_clsAddOn as Base.AddOn.CALLAZA_AddOn)
+        public CALLAZA_Bussiness(CALLAZA_AddOn callaza_a_clsAddOn) : base(callaza_a_clsAddOn)
 		{
             // The add-on is passed to the base class as the base type. It is also kept here with
             // its own type so this class can use members of the banking add-on.
@@ -102,7 +102,7 @@ namespace CALLAZA.BANKA
 			callaza_i_sSelectBPInfo = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 15);
 			callaza_i_sSelectUpdateJDT1 = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 16);
 			callaza_i_sSelectUpdatePayment = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 20);
-			callaza_i_sSelecISOCurrCod = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 21);
+			callaza_i_sSelectISOCurrCod = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 21);
 			callaza_i_sSelectUpdateDoc6 = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 22);
 			callaza_i_sSelectUpdatePPL = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 23);
 			callaza_i_sSelectPLPR_01 = CALLAZA_m_GetSelectFromXml(CALLAZA_p_AddOn.CALLAZA_p_SqlSourceDirectoryPath + callaza_i_sFormName + CALLAZA_p_AddOn.CALLAZA_p_SqlSourceExtension, 100);
@@ -609,7 +609,6 @@ namespace CALLAZA.BANKA
 			{
 				CompanyService callaza_l_cs = CALLAZA_p_SboCompany.GetCompanyService();
 				SeriesService callaza_l_seriesService = (SeriesService) callaza_l_cs.GetBusinessService(ServiceTypes.SeriesService);
-				Series callaza_l_series;
 				SeriesCollection callaza_l_seriesCollection;
 				SeriesParams callaza_l_seriesParams;
 				DocumentTypeParams callaza_l_documentTypeParams;
@@ -625,8 +624,7 @@ namespace CALLAZA.BANKA
 						// The series number is parsed from the parameter's ToString(), so the list
 						// may hold either numbers or numeric strings.
 						callaza_l_seriesParams.Series = CALLAZA_m_ParseInt(callaza_a_alParam[0].ToString());
-						callaza_l_series = callaza_l_seriesService.GetSeries(callaza_l_seriesParams);
-						callaza_l_result = callaza_l_series;
+						callaza_l_result = callaza_l_seriesService.GetSeries(callaza_l_seriesParams);
 						break;
 					case "GetDefaultSeries":
 						callaza_l_documentTypeParams = (DocumentTypeParams) callaza_l_seriesService.GetDataInterface(SeriesServiceDataInterfaces.ssdiDocumentTypeParams);
@@ -634,8 +632,7 @@ namespace CALLAZA.BANKA
 						// Every branch sets the document subtype to "--". The same value must be
 						// used for reading and for setting defaults.
 						callaza_l_documentTypeParams.DocumentSubType = "--";
-						callaza_l_series = callaza_l_seriesService.GetDefaultSeries(callaza_l_documentTypeParams);
-						callaza_l_result = callaza_l_series;
+						callaza_l_result = callaza_l_seriesService.GetDefaultSeries(callaza_l_documentTypeParams);
 						break;
 					case "GetDocumentSeries":
 						callaza_l_seriesCollection = (SeriesCollection) callaza_l_seriesService.GetDataInterface(SeriesServiceDataInterfaces.ssdiSeriesCollection);

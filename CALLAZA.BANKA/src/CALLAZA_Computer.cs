@@ -24,11 +24,9 @@ namespace CALLAZA.BANKA
         
              Keyboard NewKeyboard = _computer.Keyboard;
 
-            bool enable = NewKeyboard.NumLock;
             // Reads the CTRL state at the moment of the call, so it reflects the key only while it
             // is held.
-            bool Ctrl = NewKeyboard.CtrlKeyDown;
-            return Ctrl;
+            return NewKeyboard.CtrlKeyDown;
         }
     }
 }
