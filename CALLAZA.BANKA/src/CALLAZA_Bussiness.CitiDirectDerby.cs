@@ -337,7 +337,7 @@ namespace CALLAZA.BANKA
                 // yields a file, with no records.
                 callaza_l_b = true;
             }
-            catch (Exception callaza_a_e)
+            catch (Exception callaza_l_exc)
             {
                 // ak je otvoreny zatvor a zmaz
                 if (callaza_l_w != null)
@@ -376,7 +376,7 @@ namespace CALLAZA.BANKA
                 }
 
                 // vypise hlasku na obrazovku
-                CALLAZA_p_SboApplication.MessageBox(callaza_a_e.Message, 1, "", "", "");
+                CALLAZA_p_SboApplication.MessageBox(callaza_l_exc.Message, 1, "", "", "");
             }
 
             // navrat
@@ -803,7 +803,7 @@ namespace CALLAZA.BANKA
 
                 callaza_l_b = true;
             }
-            catch (Exception callaza_a_e)
+            catch (Exception callaza_l_exc)
             {
                 // ak je otvoreny zatvor a zmaz
                 if (callaza_l_w != null)
@@ -840,7 +840,7 @@ namespace CALLAZA.BANKA
                 }
 
                 // vypise hlasku na obrazovku
-                CALLAZA_p_SboApplication.MessageBox(callaza_a_e.Message, 1, "", "", "");
+                CALLAZA_p_SboApplication.MessageBox(callaza_l_exc.Message, 1, "", "", "");
             }
 
             // navrat
@@ -1113,7 +1113,7 @@ namespace CALLAZA.BANKA
             // followed by twenty zeros.
             callaza_l_b = true;
         }
-        catch (Exception callaza_a_e)
+        catch (Exception callaza_l_exc)
         {
             // ak je otvoreny zatvor a zmaz
             if (callaza_l_w != null)
@@ -1149,7 +1149,7 @@ namespace CALLAZA.BANKA
             }
 
             // vypise hlasku na obrazovku
-            CALLAZA_p_SboApplication.MessageBox(callaza_a_e.Message, 1, "", "", "");
+            CALLAZA_p_SboApplication.MessageBox(callaza_l_exc.Message, 1, "", "", "");
         }
 
         // navrat

@@ -29,13 +29,13 @@ namespace CALLAZA.BANKA
         
             // Declared before the try so the finally block can release whichever COM objects were
             // obtained.
-            Columns callaza_a_sboMatrixColumns = null;
-            UserDataSources callaza_a_sboDataSources = null;
-            UserDataSource callaza_a_sboDataSource = null;
+            Columns callaza_l_sboMatrixColumns = null;
+            UserDataSources callaza_l_sboDataSources = null;
+            UserDataSource callaza_l_sboDataSource = null;
 
-            ArrayList g_alMcolumns = new ArrayList();
-            ArrayList g_alDatasourcefields = new ArrayList();
-            ArrayList g_alDatasources = new ArrayList();
+            ArrayList callaza_l_alMcolumns = new ArrayList();
+            ArrayList callaza_l_alDatasourcefields = new ArrayList();
+            ArrayList callaza_l_alDatasources = new ArrayList();
 
             try
             {
@@ -52,15 +52,15 @@ namespace CALLAZA.BANKA
                     callaza_a_sboMatrix.AddRow(callaza_a_dtData.Rows.Count, -1);
 
                     //Input the items in the matrix
-                    callaza_a_sboDataSources = callaza_a_sboForm.DataSources.UserDataSources;
-                    callaza_a_sboMatrixColumns = callaza_a_sboMatrix.Columns;
+                    callaza_l_sboDataSources = callaza_a_sboForm.DataSources.UserDataSources;
+                    callaza_l_sboMatrixColumns = callaza_a_sboMatrix.Columns;
 
                     //Verificar si se deve rellenar la matrix
                     string callaza_l_Alias = "";
                     // Maps only data-bound columns whose bind alias is also a DataTable column.
                     // The three lists are filled together, so one index points to the same column,
                     // alias and data source in each.
-                    foreach (Column callaza_l_elem in callaza_a_sboMatrixColumns)
+                    foreach (Column callaza_l_elem in callaza_l_sboMatrixColumns)
                     {
                         if (callaza_l_elem.DataBind.DataBound == true)
                         {
@@ -70,23 +70,23 @@ namespace CALLAZA.BANKA
                             {
                                 // The user data source is looked up by the same alias the column
                                 // is bound to.
-                                callaza_a_sboDataSource = callaza_a_sboDataSources.Item(callaza_l_Alias);
+                                callaza_l_sboDataSource = callaza_l_sboDataSources.Item(callaza_l_Alias);
 
                                 //a_alMcolumns
-                                g_alMcolumns.Add(callaza_l_elem);
+                                callaza_l_alMcolumns.Add(callaza_l_elem);
 
                                 //a_alDatasourcefields
-                                g_alDatasourcefields.Add(callaza_l_Alias);
+                                callaza_l_alDatasourcefields.Add(callaza_l_Alias);
 
                                 //a_alDatasources                     
-                                g_alDatasources.Add(callaza_a_sboDataSource);
+                                callaza_l_alDatasources.Add(callaza_l_sboDataSource);
                             }
                         }
                     }
 
                     //Rellenar las filas en función del orden de las columnas del matrix
                     int callaza_l_iContaLin = 0;
-                    int callaza_i_AuxCol = 0;
+                    int callaza_l_iAuxCol = 0;
                     // Matrix lines are 1-based, so DataTable row n is written to matrix line n.
                     foreach (DataRow callaza_l_rowaux in callaza_a_dtData.Rows)
                     {
@@ -95,32 +95,32 @@ namespace CALLAZA.BANKA
                         // writes them back. Setting ValueEx between the two is what changes the
                         // line.
                         callaza_a_sboMatrix.GetLineData(callaza_l_iContaLin);
-                        foreach (Column callaza_i_mcol in g_alMcolumns)
+                        foreach (Column callaza_l_mcol in callaza_l_alMcolumns)
                         {
                             // This index is valid in all three parallel lists.
-                            callaza_i_AuxCol = g_alMcolumns.IndexOf(callaza_i_mcol);
-                            callaza_a_sboDataSource = (UserDataSource)g_alDatasources[callaza_i_AuxCol];
+                            callaza_l_iAuxCol = callaza_l_alMcolumns.IndexOf(callaza_l_mcol);
+                            callaza_l_sboDataSource = (UserDataSource)callaza_l_alDatasources[callaza_l_iAuxCol];
 
                             //Número de línea
-                            if ((a_bNumerate == true) && (callaza_i_mcol.Title == "#"))
+                            if ((a_bNumerate == true) && (callaza_l_mcol.Title == "#"))
                             {
                                 // When numbering, the "#" column gets the line number and ignores
                                 // the table value. The third row gets "3".
-                                callaza_a_sboDataSource.ValueEx = callaza_l_iContaLin.ToString();
+                                callaza_l_sboDataSource.ValueEx = callaza_l_iContaLin.ToString();
                             }
                             else
                             {
                                 //Rellenar valor
-                                if (callaza_l_rowaux[g_alDatasourcefields[callaza_i_AuxCol].ToString()].ToString() != "")
+                                if (callaza_l_rowaux[callaza_l_alDatasourcefields[callaza_l_iAuxCol].ToString()].ToString() != "")
                                 {
-                                    callaza_a_sboDataSource.ValueEx = callaza_l_rowaux[g_alDatasourcefields[callaza_i_AuxCol].ToString()].ToString();
+                                    callaza_l_sboDataSource.ValueEx = callaza_l_rowaux[callaza_l_alDatasourcefields[callaza_l_iAuxCol].ToString()].ToString();
                                 }
                                 else
                                 {
                                     // DBNull.Value.ToString() is an empty string, so a null or
                                     // empty cell clears the source instead of keeping the previous
                                     // line's value.
-                                    callaza_a_sboDataSource.ValueEx = System.DBNull.Value.ToString();
+                                    callaza_l_sboDataSource.ValueEx = System.DBNull.Value.ToString();
                                 }
                             }
                         }
@@ -140,36 +140,36 @@ namespace CALLAZA.BANKA
             }
             finally
             {
-                if (callaza_a_sboMatrixColumns != null)
+                if (callaza_l_sboMatrixColumns != null)
                 {
                     // Each mapped column was fetched from the collection and is released with it.
-                    foreach (object callaza_l_oColumn in g_alMcolumns)
+                    foreach (object callaza_l_oColumn in callaza_l_alMcolumns)
                         if (Marshal.IsComObject(callaza_l_oColumn))
                             Marshal.ReleaseComObject(callaza_l_oColumn);
-                    if (Marshal.IsComObject(callaza_a_sboMatrixColumns))
-                        Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
-                    callaza_a_sboMatrixColumns = null;
+                    if (Marshal.IsComObject(callaza_l_sboMatrixColumns))
+                        Marshal.ReleaseComObject(callaza_l_sboMatrixColumns);
+                    callaza_l_sboMatrixColumns = null;
                 }
 
-                if (callaza_a_sboDataSource != null)
+                if (callaza_l_sboDataSource != null)
                 {
                     // Every data source fetched is in the list, this variable's among them.
-                    foreach (object callaza_l_oSource in g_alDatasources)
+                    foreach (object callaza_l_oSource in callaza_l_alDatasources)
                         if (Marshal.IsComObject(callaza_l_oSource))
                             Marshal.ReleaseComObject(callaza_l_oSource);
-                    callaza_a_sboDataSource = null;
+                    callaza_l_sboDataSource = null;
                 }
 
-                if (callaza_a_sboDataSources != null)
+                if (callaza_l_sboDataSources != null)
                 {
-                    if (Marshal.IsComObject(callaza_a_sboDataSources))
-                        Marshal.ReleaseComObject(callaza_a_sboDataSources);
-                    callaza_a_sboDataSources = null;
+                    if (Marshal.IsComObject(callaza_l_sboDataSources))
+                        Marshal.ReleaseComObject(callaza_l_sboDataSources);
+                    callaza_l_sboDataSources = null;
                 }
 
-                g_alMcolumns = null;
-                g_alDatasourcefields = null;
-                g_alDatasources = null;
+                callaza_l_alMcolumns = null;
+                callaza_l_alDatasourcefields = null;
+                callaza_l_alDatasources = null;
 
                 // Forces collection so released COM wrappers are finalised now.
                 GC.Collect();
@@ -187,13 +187,13 @@ namespace CALLAZA.BANKA
         public void CALLAZA_m_FillDataTableFromMatrix(Form callaza_a_sboForm, ref Matrix callaza_a_sboMatrix, ref DataTable callaza_a_dtData, bool a_bNumerate)
         {
         
-            Columns callaza_a_sboMatrixColumns = null;
-            UserDataSources callaza_a_sboDataSources = null;
-            UserDataSource callaza_a_sboDataSource = null;
+            Columns callaza_l_sboMatrixColumns = null;
+            UserDataSources callaza_l_sboDataSources = null;
+            UserDataSource callaza_l_sboDataSource = null;
 
-            ArrayList g_alMcolumns = new ArrayList();
-            ArrayList g_alDatasourcefields = new ArrayList();
-            ArrayList g_alDatasources = new ArrayList();
+            ArrayList callaza_l_alMcolumns = new ArrayList();
+            ArrayList callaza_l_alDatasourcefields = new ArrayList();
+            ArrayList callaza_l_alDatasources = new ArrayList();
 
             try
             {
@@ -207,12 +207,12 @@ namespace CALLAZA.BANKA
                 int callaza_l_iNumLin = callaza_a_sboMatrix.RowCount;
                 if (callaza_l_iNumLin > 0)
                 {
-                    callaza_a_sboDataSources = callaza_a_sboForm.DataSources.UserDataSources;
-                    callaza_a_sboMatrixColumns = callaza_a_sboMatrix.Columns;
+                    callaza_l_sboDataSources = callaza_a_sboForm.DataSources.UserDataSources;
+                    callaza_l_sboMatrixColumns = callaza_a_sboMatrix.Columns;
 
                     //Verificar si se deve recuperar toda la información de la matrix
                     string callaza_l_Alias = "";
-                    foreach (Column callaza_l_elem in callaza_a_sboMatrixColumns)
+                    foreach (Column callaza_l_elem in callaza_l_sboMatrixColumns)
                     {
                         if (callaza_l_elem.DataBind.DataBound == true)
                         {
@@ -220,22 +220,22 @@ namespace CALLAZA.BANKA
                             callaza_l_Alias = callaza_l_elem.DataBind.Alias;
                             if (callaza_a_dtData.Columns.Contains(callaza_l_Alias) == true)
                             {
-                                callaza_a_sboDataSource = callaza_a_sboDataSources.Item(callaza_l_Alias);
+                                callaza_l_sboDataSource = callaza_l_sboDataSources.Item(callaza_l_Alias);
 
                                 //a_alMcolumns
-                                g_alMcolumns.Add(callaza_l_elem);
+                                callaza_l_alMcolumns.Add(callaza_l_elem);
 
                                 //a_alDatasourcefields
-                                g_alDatasourcefields.Add(callaza_l_Alias);
+                                callaza_l_alDatasourcefields.Add(callaza_l_Alias);
 
                                 //a_alDatasources                     
-                                g_alDatasources.Add(callaza_a_sboDataSource);
+                                callaza_l_alDatasources.Add(callaza_l_sboDataSource);
                             }
                         }
                     }
 
                     //Rellenar las filas en función del orden de las columnas del matrix
-                    int callaza_i_AuxCol = 0;
+                    int callaza_l_iAuxCol = 0;
                     DataRow callaza_l_rownuevo = null;
                     // Matrix lines are read from 1 to RowCount inclusive.
                     for (int callaza_l_iContaLin = 1; callaza_l_iContaLin <= callaza_l_iNumLin; callaza_l_iContaLin++)
@@ -244,25 +244,25 @@ namespace CALLAZA.BANKA
                         // Loads the line into the bound user data sources before their values are
                         // read.
                         callaza_a_sboMatrix.GetLineData(callaza_l_iContaLin);
-                        foreach (Column callaza_i_mcol in g_alMcolumns)
+                        foreach (Column callaza_l_mcol in callaza_l_alMcolumns)
                         {
-                            callaza_i_AuxCol = g_alMcolumns.IndexOf(callaza_i_mcol);
-                            callaza_a_sboDataSource = (UserDataSource)g_alDatasources[callaza_i_AuxCol];
+                            callaza_l_iAuxCol = callaza_l_alMcolumns.IndexOf(callaza_l_mcol);
+                            callaza_l_sboDataSource = (UserDataSource)callaza_l_alDatasources[callaza_l_iAuxCol];
 
                             //El número de línea no se recupera
-                            if (!((a_bNumerate == true) && (callaza_i_mcol.Title == "#")))
+                            if (!((a_bNumerate == true) && (callaza_l_mcol.Title == "#")))
                             {
                                 //Coger valor
-                                if (callaza_a_sboDataSource.ValueEx != "")
+                                if (callaza_l_sboDataSource.ValueEx != "")
                                 {
                                     // Empty text is stored as DBNull rather than "", so typed
                                     // columns such as numbers accept the row. Unmapped columns and
                                     // the numbered "#" column keep their default values.
-                                    callaza_l_rownuevo[g_alDatasourcefields[callaza_i_AuxCol].ToString()] = callaza_a_sboDataSource.ValueEx;
+                                    callaza_l_rownuevo[callaza_l_alDatasourcefields[callaza_l_iAuxCol].ToString()] = callaza_l_sboDataSource.ValueEx;
                                 }
                                 else
                                 {
-                                    callaza_l_rownuevo[g_alDatasourcefields[callaza_i_AuxCol].ToString()] = System.DBNull.Value;
+                                    callaza_l_rownuevo[callaza_l_alDatasourcefields[callaza_l_iAuxCol].ToString()] = System.DBNull.Value;
                                 }
                             }
                             
@@ -272,43 +272,43 @@ namespace CALLAZA.BANKA
                     }
                 }
             }
-            catch (Exception callaza_a_ex)
+            catch (Exception callaza_l_ex)
             {
                 //Relanzar la excepción
-                throw callaza_a_ex;
+                throw callaza_l_ex;
             }
             finally
             {
-                if (callaza_a_sboMatrixColumns != null)
+                if (callaza_l_sboMatrixColumns != null)
                 {
                     // Each mapped column was fetched from the collection and is released with it.
-                    foreach (object callaza_l_oColumn in g_alMcolumns)
+                    foreach (object callaza_l_oColumn in callaza_l_alMcolumns)
                         if (Marshal.IsComObject(callaza_l_oColumn))
                             Marshal.ReleaseComObject(callaza_l_oColumn);
-                    if (Marshal.IsComObject(callaza_a_sboMatrixColumns))
-                        Marshal.ReleaseComObject(callaza_a_sboMatrixColumns);
-                    callaza_a_sboMatrixColumns = null;
+                    if (Marshal.IsComObject(callaza_l_sboMatrixColumns))
+                        Marshal.ReleaseComObject(callaza_l_sboMatrixColumns);
+                    callaza_l_sboMatrixColumns = null;
                 }
 
-                if (callaza_a_sboDataSource != null)
+                if (callaza_l_sboDataSource != null)
                 {
                     // Every data source fetched is in the list, this variable's among them.
-                    foreach (object callaza_l_oSource in g_alDatasources)
+                    foreach (object callaza_l_oSource in callaza_l_alDatasources)
                         if (Marshal.IsComObject(callaza_l_oSource))
                             Marshal.ReleaseComObject(callaza_l_oSource);
-                    callaza_a_sboDataSource = null;
+                    callaza_l_sboDataSource = null;
                 }
 
-                if (callaza_a_sboDataSources != null)
+                if (callaza_l_sboDataSources != null)
                 {
-                    if (Marshal.IsComObject(callaza_a_sboDataSources))
-                        Marshal.ReleaseComObject(callaza_a_sboDataSources);
-                    callaza_a_sboDataSources = null;
+                    if (Marshal.IsComObject(callaza_l_sboDataSources))
+                        Marshal.ReleaseComObject(callaza_l_sboDataSources);
+                    callaza_l_sboDataSources = null;
                 }
 
-                g_alMcolumns = null;
-                g_alDatasourcefields = null;
-                g_alDatasources = null;
+                callaza_l_alMcolumns = null;
+                callaza_l_alDatasourcefields = null;
+                callaza_l_alDatasources = null;
 
                 GC.Collect();
             }
@@ -323,20 +323,20 @@ namespace CALLAZA.BANKA
         /// </summary>
         public string CALLAZA_m_GetISOCurrCod(string a_sKey, out string a_sErrMsg)
         {
-            string callaza_i_sRtn = "";
+            string callaza_l_sRtn = "";
             a_sErrMsg = "";
 
             try
             {
                 // Apostrophes in the key are doubled before it is put into the SQL text, so O'X
                 // becomes O''X. A null key is treated as empty.
-                string sSql = callaza_i_sSelecISOCurrCod.Replace("callaza_parameter1", (a_sKey ?? "").Replace("'", "''"));
+                string sSql = callaza_i_sSelectISOCurrCod.Replace("callaza_parameter1", (a_sKey ?? "").Replace("'", "''"));
 
-                callaza_i_sRtn = CALLAZA_m_GetFirstValueFromRecord(sSql);
+                callaza_l_sRtn = CALLAZA_m_GetFirstValueFromRecord(sSql);
 
                 // An empty result means no ISO code was found. The error text comes from the
                 // add-on's language messages.
-                if (callaza_i_sRtn == "")
+                if (callaza_l_sRtn == "")
                 {
                     a_sErrMsg = CALLAZA.Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_clsAddOn.CALLAZA_p_AddOnCode, callaza_i_sFormName, "CALLAZA_m_GetISOCurrCod_01");  
                 }
@@ -348,7 +348,7 @@ namespace CALLAZA.BANKA
                 a_sErrMsg = ex.Message;
             }
 
-            return (callaza_i_sRtn);
+            return (callaza_l_sRtn);
         }
 
         #endregion +++Funciones Banka+++
