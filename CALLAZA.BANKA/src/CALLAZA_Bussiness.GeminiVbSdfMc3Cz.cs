@@ -32,7 +32,7 @@ namespace CALLAZA.BANKA
             // callaza_a_sOutputFile - full file path
             // returns True if successful
             // ------------------------------------------------------------------
-            bool sRetVal = false;
+            bool bRetVal = false;
             callaza_a_sOutputFile = "";
 
             System.IO.StreamWriter objFile = null;
@@ -41,7 +41,6 @@ namespace CALLAZA.BANKA
             {
                 int iOrder = 0;
 
-                DataTable dtTemp = new DataTable();
                 string sLn, hs;
 
                 DataTable dtSource = new DataTable();
@@ -70,7 +69,7 @@ namespace CALLAZA.BANKA
                     callaza_i_sErrMsg = Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_clsAddOn.CALLAZA_p_AddOnCode, "CALLAZA_SP", sErrID);
                     callaza_i_sErrMsg = callaza_i_sErrMsg.Replace("%par1%", "\r\n");
                     CALLAZA_p_SboApplication.MessageBox(callaza_i_sErrMsg);
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // The next file name is obtained from the database for this series. The out
@@ -79,7 +78,7 @@ namespace CALLAZA.BANKA
                 // block.
                 if (CALLAZA_m_GetNextFileNameDB(callaza_a_sStrOut, callaza_a_sPathOut, callaza_a_sFileName, callaza_a_sExt, callaza_a_iLength, callaza_a_sSeries, out callaza_a_sFileName) == false)
                 {
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // Remove leading non-numeric chars
@@ -90,8 +89,8 @@ namespace CALLAZA.BANKA
                 // Place BankInfoHashtable
                 System.Collections.Hashtable htBankInfo = CALLAZA_m_GetMyBankInfo(callaza_a_sPayMethCod);
 
-                string sCompanyPayment = "";
-                base.CALLAZA_m_GetAdminInfo("PrintingHeader", ref sCompanyPayment);
+                string sPrintingHeader = "";
+                base.CALLAZA_m_GetAdminInfo("PrintingHeader", ref sPrintingHeader);
 
                 // An empty result still produces a file with no records. True is returned and the
                 // series number is kept.
@@ -127,7 +126,7 @@ namespace CALLAZA.BANKA
                     {
                         // G04O puts the printing header here, padded to 140 characters but not
                         // cut. A longer header makes the line longer.
-                        hs = sCompanyPayment.PadRight(140, ' ');
+                        hs = sPrintingHeader.PadRight(140, ' ');
                         sLn += hs;
                     }
 
@@ -319,7 +318,7 @@ namespace CALLAZA.BANKA
                     {
                         // The printing header is limited to 20 characters here, while G04O uses
                         // 140 characters for it earlier in the line.
-                        hs = sCompanyPayment.PadRight(20, ' ').Substring(0, 20);
+                        hs = sPrintingHeader.PadRight(20, ' ').Substring(0, 20);
                         sLn += hs;
 
                         // The two-character code after the header is "02" only for G02O and "00"
@@ -382,7 +381,7 @@ namespace CALLAZA.BANKA
                 // row leaves the file to be deleted in the catch block.
                 objFile.Flush();
                 objFile.Close();
-                sRetVal = true;
+                bRetVal = true;
             }
             catch (Exception ex)
             {
@@ -418,7 +417,7 @@ namespace CALLAZA.BANKA
                 CALLAZA_p_SboApplication.MessageBox(ex.Message);
             }
 
-            return sRetVal;
+            return bRetVal;
         }
 
 
@@ -444,7 +443,7 @@ namespace CALLAZA.BANKA
             // callaza_a_sOutputFile - full file path
             // returns True if successful
             // ------------------------------------------------------------------
-            bool sRetVal = false;
+            bool bRetVal = false;
             callaza_a_sOutputFile = "";
 
             System.IO.StreamWriter objFile = null;
@@ -480,14 +479,14 @@ namespace CALLAZA.BANKA
                     callaza_i_sErrMsg = Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_clsAddOn.CALLAZA_p_AddOnCode, "CALLAZA_SP", sErrID);
                     callaza_i_sErrMsg = callaza_i_sErrMsg.Replace("%par1%", "\r\n");
                     CALLAZA_p_SboApplication.MessageBox(callaza_i_sErrMsg, 1, "OK", "", "");
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // On failure the method returns false with no file created. The catch-block
                 // cleanup does not run on this path.
                 if (CALLAZA_m_GetNextFileNameDB(callaza_a_sStrOut, callaza_a_sPathOut, callaza_a_sFileName, callaza_a_sExt, callaza_a_iLength, callaza_a_sSeries, out callaza_a_sFileName) == false)
                 {
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // Remove leading non-numeric chars
@@ -568,7 +567,7 @@ namespace CALLAZA.BANKA
 
                 objFile.Flush();
                 objFile.Close();
-                sRetVal = true;
+                bRetVal = true;
             }
             catch (Exception ex)
             {
@@ -599,7 +598,7 @@ namespace CALLAZA.BANKA
                 CALLAZA_p_SboApplication.MessageBox(ex.Message, 1, "", "", "");
             }
 
-            return sRetVal;
+            return bRetVal;
         }
 
         private bool CALLAZA_m_CreateFile_VB_SDF_Z(string callaza_a_sStrOut,
@@ -624,7 +623,7 @@ namespace CALLAZA.BANKA
             // callaza_a_sOutputFile - full file path
             // returns True if successful
             // ------------------------------------------------------------------
-            bool sRetVal = false;
+            bool bRetVal = false;
             callaza_a_sOutputFile = "";
 
             System.IO.StreamWriter objFile = null;
@@ -633,7 +632,6 @@ namespace CALLAZA.BANKA
             {
                 int iOrder = 0;
 
-                DataTable dtTemp = new DataTable();
                 string sLn, hs;
 
                 DataTable dtSource = new DataTable();
@@ -662,14 +660,14 @@ namespace CALLAZA.BANKA
                     callaza_i_sErrMsg = Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_clsAddOn.CALLAZA_p_AddOnCode, "CALLAZA_SP", sErrID);
                     callaza_i_sErrMsg = callaza_i_sErrMsg.Replace("%par1%", "\r\n");
                     CALLAZA_p_SboApplication.MessageBox(callaza_i_sErrMsg, 1, "OK", "", "");
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // The file name passed in is replaced by the generated one. Every later path and
                 // the cleanup in the catch block use this replaced name.
                 if (CALLAZA_m_GetNextFileNameDB(callaza_a_sStrOut, callaza_a_sPathOut, callaza_a_sFileName, callaza_a_sExt, callaza_a_iLength, callaza_a_sSeries, out callaza_a_sFileName) == false)
                 {
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // Remove leading non-numeric chars
@@ -832,7 +830,7 @@ namespace CALLAZA.BANKA
 
                 objFile.Flush();
                 objFile.Close();
-                sRetVal = true;
+                bRetVal = true;
             }
             catch (Exception ex)
             {
@@ -864,7 +862,7 @@ namespace CALLAZA.BANKA
                 CALLAZA_p_SboApplication.MessageBox(ex.Message, 1, "", "", "");
             }
 
-            return sRetVal;
+            return bRetVal;
         }
         //-------------------------
         //-------------------------
@@ -890,7 +888,7 @@ namespace CALLAZA.BANKA
             // callaza_a_sOutputFile - full file path
             // returns True if successful
             // ------------------------------------------------------------------
-            bool sRetVal = false;
+            bool bRetVal = false;
             callaza_a_sOutputFile = "";
 
             System.IO.StreamWriter objFile = null;
@@ -928,14 +926,14 @@ namespace CALLAZA.BANKA
                     callaza_i_sErrMsg = Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_clsAddOn.CALLAZA_p_AddOnCode, "CALLAZA_SP", sErrID);
                     callaza_i_sErrMsg = callaza_i_sErrMsg.Replace("%par1%", "\r\n");
                     CALLAZA_p_SboApplication.MessageBox(callaza_i_sErrMsg);
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // The extension has already been forced to .CFD, so the generated name and the
                 // final path both use that extension whatever the caller passed.
                 if (CALLAZA_m_GetNextFileNameDB(callaza_a_sStrOut, callaza_a_sPathOut, callaza_a_sFileName, callaza_a_sExt, callaza_a_iLength, callaza_a_sSeries, out callaza_a_sFileName) == false)
                 {
-                    return sRetVal;
+                    return bRetVal;
                 }
 
                 // Remove leading non-numeric chars
@@ -1107,7 +1105,7 @@ namespace CALLAZA.BANKA
                 // removes the whole file.
                 objFile.Flush();
                 objFile.Close();
-                sRetVal = true;
+                bRetVal = true;
             }
             catch (Exception ex)
             {
@@ -1138,7 +1136,7 @@ namespace CALLAZA.BANKA
                 CALLAZA_p_SboApplication.MessageBox(ex.Message);
             }
 
-            return sRetVal;
+            return bRetVal;
         }
 
     }

@@ -49,10 +49,8 @@ namespace CALLAZA.BANKA {
 
                 System.Data.DataTable callaza_l_clsRS;
                 System.Data.DataTable callaza_l_clsRS_11;
-                System.Data.DataTable callaza_l_clsRS_1;
 
                 callaza_l_clsRS_11 = new System.Data.DataTable();
-                callaza_l_clsRS_1 = new System.Data.DataTable();              
 
 
                 if (callaza_a_bGroupPayments) {

@@ -186,13 +186,13 @@ namespace CALLAZA.BANKA
                 // total amount = Sum(Amount)
                 decimal callaza_l_dTotAmt = 0;
 
-                string callaza_l_CompName, callaza_l_CompStreet, callaza_l_CompCity;
-                CALLAZA_m_GetCompanyAddresses(out callaza_l_CompName, out callaza_l_CompStreet, out callaza_l_CompCity, false);
-                // Company name, street and city are upper-cased and forced to exactly 35
+                string callaza_l_sAddress1, callaza_l_sAddress2, callaza_l_sAddress3;
+                CALLAZA_m_GetCompanyAddresses(out callaza_l_sAddress1, out callaza_l_sAddress2, out callaza_l_sAddress3, false);
+                // The three company address lines are upper-cased and forced to exactly 35
                 // characters by padding and then cutting; the checks below skip blank ones.
-                callaza_l_CompName = callaza_l_CompName.ToUpper().PadRight(35, ' ').Substring(0, 35);
-                callaza_l_CompStreet = callaza_l_CompStreet.ToUpper().PadRight(35, ' ').Substring(0, 35);
-                callaza_l_CompCity = callaza_l_CompCity.ToUpper().PadRight(35, ' ').Substring(0, 35);
+                callaza_l_sAddress1 = callaza_l_sAddress1.ToUpper().PadRight(35, ' ').Substring(0, 35);
+                callaza_l_sAddress2 = callaza_l_sAddress2.ToUpper().PadRight(35, ' ').Substring(0, 35);
+                callaza_l_sAddress3 = callaza_l_sAddress3.ToUpper().PadRight(35, ' ').Substring(0, 35);
 
                 // One set of HD, KC, UD, AD, DI, UK, AK, KI, EC, ZD, ZK and AV lines is written
                 // per row; the S1 and S3 trailers follow once after the loop.
@@ -282,19 +282,19 @@ namespace CALLAZA.BANKA
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     // The three address lines are indented by three spaces as continuation lines
                     // of DI.
-                    if (callaza_l_CompName.Trim() != "")
+                    if (callaza_l_sAddress1.Trim() != "")
                     {
-                        callaza_l_sLine = "   " + callaza_l_CompName;
+                        callaza_l_sLine = "   " + callaza_l_sAddress1;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
-                    if (callaza_l_CompStreet.Trim() != "")
+                    if (callaza_l_sAddress2.Trim() != "")
                     {
-                        callaza_l_sLine = "   " + callaza_l_CompStreet;
+                        callaza_l_sLine = "   " + callaza_l_sAddress2;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
-                    if (callaza_l_CompCity.Trim() != "")
+                    if (callaza_l_sAddress3.Trim() != "")
                     {
-                        callaza_l_sLine = "   " + callaza_l_CompCity;
+                        callaza_l_sLine = "   " + callaza_l_sAddress3;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
 
@@ -596,19 +596,19 @@ namespace CALLAZA.BANKA
 
                 Hashtable callaza_l_htMyBank = CALLAZA_m_GetMyBankInfo(callaza_a_sPayMethCod);
 
-                string callaza_l_CompName, callaza_l_CompStreet, callaza_l_CompCity;
-                CALLAZA_m_GetCompanyAddresses(out callaza_l_CompName, out callaza_l_CompStreet, out callaza_l_CompCity, false);
+                string callaza_l_sAddress1, callaza_l_sAddress2, callaza_l_sAddress3;
+                CALLAZA_m_GetCompanyAddresses(out callaza_l_sAddress1, out callaza_l_sAddress2, out callaza_l_sAddress3, false);
                 // Unlike the .SKI writer, these values are trimmed after being cut to 35
                 // characters, so an empty address part stays empty and its line is skipped.
-                callaza_l_CompName = callaza_l_CompName.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
-                callaza_l_CompStreet = callaza_l_CompStreet.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
-                callaza_l_CompCity = callaza_l_CompCity.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
+                callaza_l_sAddress1 = callaza_l_sAddress1.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
+                callaza_l_sAddress2 = callaza_l_sAddress2.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
+                callaza_l_sAddress3 = callaza_l_sAddress3.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
 
                 //** DEBET
                 //70 Key constituent symbol - from BABO1 last KS, string 2
                 callaza_l_sSqlCmd = callaza_i_sSelectMC3_2_03.Replace("callaza_parameter(Series)", callaza_a_sSeries.Replace("'", "''"));
                 string callaza_l_LastKS = CALLAZA_m_GetFirstValueFromRecord(callaza_l_sSqlCmd);
-                string callaza_l_TUV = "";
+                string callaza_l_sVarSym = "";
                 // The file starts with an empty line ahead of the :01: record.
                 callaza_l_sw.WriteLine("");
                 //01 Message identifier- SWIFT INTERBANK CREDIT TRANSFER
@@ -656,19 +656,19 @@ namespace CALLAZA.BANKA
                 callaza_l_sTmp = callaza_l_sTmp.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
                 callaza_l_sLine = callaza_l_sLine + callaza_l_sTmp;
                 callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
-                if (callaza_l_CompName != "")
+                if (callaza_l_sAddress1 != "")
                 {
-                    callaza_l_sLine = callaza_l_CompName;
+                    callaza_l_sLine = callaza_l_sAddress1;
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                 }
-                if (callaza_l_CompStreet != "")
+                if (callaza_l_sAddress2 != "")
                 {
-                    callaza_l_sLine = callaza_l_CompStreet;
+                    callaza_l_sLine = callaza_l_sAddress2;
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                 }
-                if (callaza_l_CompCity != "")
+                if (callaza_l_sAddress3 != "")
                 {
-                    callaza_l_sLine = callaza_l_CompCity;
+                    callaza_l_sLine = callaza_l_sAddress3;
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                 }
 
@@ -771,19 +771,19 @@ namespace CALLAZA.BANKA
                     callaza_l_sTmp = callaza_l_sTmp.ToUpper().PadRight(35, ' ').Substring(0, 35).Trim();
                     callaza_l_sLine = callaza_l_sLine + callaza_l_sTmp;
                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
-                    if (callaza_l_CompName != "")
+                    if (callaza_l_sAddress1 != "")
                     {
-                        callaza_l_sLine = callaza_l_CompName;
+                        callaza_l_sLine = callaza_l_sAddress1;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
-                    if (callaza_l_CompStreet != "")
+                    if (callaza_l_sAddress2 != "")
                     {
-                        callaza_l_sLine = callaza_l_CompStreet;
+                        callaza_l_sLine = callaza_l_sAddress2;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
-                    if (callaza_l_CompCity != "")
+                    if (callaza_l_sAddress3 != "")
                     {
-                        callaza_l_sLine = callaza_l_CompCity;
+                        callaza_l_sLine = callaza_l_sAddress3;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
 
@@ -943,17 +943,17 @@ namespace CALLAZA.BANKA
                                 // At most four lines of symbols are written; symbols past that are
                                 // dropped.
                                 if (callaza_l_iLines >= 4) { break; }
-                                callaza_l_TUV = callaza_l_LineRow["VarSym"].ToString().Trim();
+                                callaza_l_sVarSym = callaza_l_LineRow["VarSym"].ToString().Trim();
                                 // Symbols are joined with semicolons while they fit in 35
                                 // characters; one that fills the line exactly is added without a
                                 // semicolon.
-                                if (callaza_l_sTmp.Length < 35 - callaza_l_TUV.Length)
+                                if (callaza_l_sTmp.Length < 35 - callaza_l_sVarSym.Length)
                                 {
-                                    callaza_l_sTmp = callaza_l_sTmp + callaza_l_TUV + ";";
+                                    callaza_l_sTmp = callaza_l_sTmp + callaza_l_sVarSym + ";";
                                 }
-                                else if (callaza_l_sTmp.Length == 35 - callaza_l_TUV.Length)
+                                else if (callaza_l_sTmp.Length == 35 - callaza_l_sVarSym.Length)
                                 {
-                                    callaza_l_sTmp = callaza_l_sTmp + callaza_l_TUV;
+                                    callaza_l_sTmp = callaza_l_sTmp + callaza_l_sVarSym;
                                 }
                                 else
                                 {
@@ -964,7 +964,7 @@ namespace CALLAZA.BANKA
                                     callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                                     callaza_l_iLines = callaza_l_iLines + 1;
                                     callaza_l_sLine = "";
-                                    callaza_l_sTmp = callaza_l_TUV + ";";
+                                    callaza_l_sTmp = callaza_l_sVarSym + ";";
                                 }
                             }
                             // The unfinished last line is written if the four-line limit has not
@@ -977,15 +977,15 @@ namespace CALLAZA.BANKA
                         }
                         else
                         {
-                            callaza_l_TUV = callaza_l_dtrRow["VarSym"].ToString().Trim();
-                            callaza_l_sLine = callaza_l_sLine + callaza_l_TUV;
+                            callaza_l_sVarSym = callaza_l_dtrRow["VarSym"].ToString().Trim();
+                            callaza_l_sLine = callaza_l_sLine + callaza_l_sVarSym;
                             callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                         }
                     }
                     else
                     {
-                        callaza_l_TUV = callaza_l_dtrRow["VarSym"].ToString().Trim();
-                        callaza_l_sLine = callaza_l_sLine + callaza_l_TUV;
+                        callaza_l_sVarSym = callaza_l_dtrRow["VarSym"].ToString().Trim();
+                        callaza_l_sLine = callaza_l_sLine + callaza_l_sVarSym;
                         callaza_l_sw.WriteLine(CALLAZA_m_PrekodujRetazec(callaza_l_sLine, "", false));
                     }
 
