@@ -34,7 +34,7 @@ namespace CALLAZA.BANKA
 
             string callaza_l_sSql;
             int callaza_l_iCounter;
-            string callaza_l_sTmpValue, callaza_l_sTmpValue2, callaza_l_sStart, callaza_l_sSep;
+            string callaza_l_sTmpValue, callaza_l_sTmpValue2, callaza_l_sQuote, callaza_l_sSep;
             DataTable callaza_l_dtsPar = new DataTable();
             DataTable callaza_l_dtData = new DataTable();
             string callaza_l_sSPFromDB;
@@ -44,7 +44,7 @@ namespace CALLAZA.BANKA
             try
             {
                 callaza_l_iCounter = 0;
-                callaza_l_sStart = "\"";
+                callaza_l_sQuote = "\"";
                 callaza_l_sSep = ",";
 
                 callaza_l_dtsPar = new DataTable();
@@ -112,12 +112,12 @@ namespace CALLAZA.BANKA
                     callaza_l_sTmpValue2 = callaza_l_iCounter.ToString().PadLeft(3, '0');
                     // All fields except the record type and the amount are wrapped in double
                     // quotes and separated by commas.
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // PadLeft with Substring(0, 10) gives exactly 10 characters. Shorter values
                     // are zero-filled on the left, so "12345" becomes "0000012345". Longer values
                     // keep only their first 10 characters.
                     callaza_l_sTmpValue2 = CALLAZA_m_GetAccountOnlyFromAccount(callaza_l_htMyBankInfo["account"].ToString()).PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // With an Avizo, VarSym goes in this field and Avizo in the reference field
                     // further on. Without one, this field is written as an empty quoted value and
                     // VarSym moves to the reference field.
@@ -125,30 +125,30 @@ namespace CALLAZA.BANKA
                         callaza_l_sTmpValue2 = callaza_l_dRow["VarSym"].ToString().PadLeft(10, '0').Substring(0, 10);
                     else
                         callaza_l_sTmpValue2 = "";
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // DueDate must be yyyyMMdd and is written as ddMMyyyy with no separator.
                     callaza_l_sTmpValue2 = CALLAZA_m_Date1To2(callaza_l_dRow["DueDate"].ToString(), "", true);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = CALLAZA_m_TransformNumberToString(CALLAZA_m_ParseDecimal(callaza_l_dRow["Amount"].ToString()), 2);
                     callaza_l_sTmpValue += callaza_l_sTmpValue2 + callaza_l_sSep;
                     callaza_l_sTmpValue2 = CALLAZA_m_GetPrefixOnlyFromAccount(callaza_l_dRow["Account"].ToString()).PadLeft(6, '0').Substring(0, 6);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = CALLAZA_m_GetAccountOnlyFromAccount(callaza_l_dRow["Account"].ToString()).PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // Only the part before "|" is kept, then it is fitted to four digits.
                     callaza_l_sTmpValue2 = CALLAZA_m_GetPureBankCode(callaza_l_dRow["BankCode"].ToString()).PadLeft(4, '0').Substring(0, 4);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_dRow["ConsSym"].ToString().PadLeft(4, '0').Substring(0, 4);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     if (callaza_l_dRow["Avizo"].ToString() != "")
                         callaza_l_sTmpValue2 = callaza_l_dRow["Avizo"].ToString().PadLeft(10, '0').Substring(0, 10);
                     else
                         callaza_l_sTmpValue2 = callaza_l_dRow["VarSym"].ToString().PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_dRow["SpecSym"].ToString().PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_dRow["Pozn"].ToString().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote;
 
                     // The finished line, including quotes and separators, passes through
                     // CALLAZA_m_PrekodujRetazec before it is written.
@@ -163,7 +163,7 @@ namespace CALLAZA.BANKA
                 callaza_l_sTmpValue2 = "9";
                 callaza_l_sTmpValue += callaza_l_sTmpValue2 + callaza_l_sSep;
                 callaza_l_sTmpValue2 = callaza_l_iCounter.ToString().PadLeft(3, '0');
-                callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                 callaza_l_sTmpValue2 = CALLAZA_m_TransformNumberToString(callaza_l_dTotalSum, 2);
                 callaza_l_sTmpValue += callaza_l_sTmpValue2;
 
@@ -221,7 +221,7 @@ namespace CALLAZA.BANKA
 
             string callaza_l_sSql;
             int callaza_l_iCounter;
-            string callaza_l_sTmpValue, callaza_l_sTmpValue2, callaza_l_sStart, callaza_l_sSep;
+            string callaza_l_sTmpValue, callaza_l_sTmpValue2, callaza_l_sQuote, callaza_l_sSep;
             DataTable callaza_l_dtsPar = new DataTable();
             DataTable callaza_l_dtData = new DataTable();
             string callaza_l_sSPFromDB;
@@ -232,7 +232,7 @@ namespace CALLAZA.BANKA
             try
             {
                 callaza_l_iCounter = 0;
-                callaza_l_sStart = "\"";
+                callaza_l_sQuote = "\"";
                 callaza_l_sSep = ",";
 
                 callaza_l_dtsPar = new DataTable();
@@ -292,64 +292,64 @@ namespace CALLAZA.BANKA
                     callaza_l_sTmpValue2 = "3";
                     callaza_l_sTmpValue += callaza_l_sTmpValue2 + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_iCounter.ToString().PadLeft(3, '0');
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = CALLAZA_m_GetAccountOnlyFromAccount(callaza_l_htMyBankInfo["account"].ToString()).PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
 
                     if (callaza_l_dRow["Avizo"].ToString() != "")
                         callaza_l_sTmpValue2 = callaza_l_dRow["VarSym"].ToString().PadLeft(10, '0').Substring(0, 10);
                     else
                         callaza_l_sTmpValue2 = "";
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = CALLAZA_m_Date1To2(callaza_l_dRow["DueDate"].ToString(), "", true);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = CALLAZA_m_TransformNumberToString(CALLAZA_m_ParseDecimal(callaza_l_dRow["Amount"].ToString()), 2);
                     callaza_l_sTmpValue += callaza_l_sTmpValue2 + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_dRow["DocCur"].ToString().PadRight(3, ' ').Substring(0, 3);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
 
                     // Spaces are removed from the IBAN, but it is neither padded nor cut.
                     callaza_l_sTmpValue2 = callaza_l_dRow["IBAN"].ToString().Replace(" ", "");
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // Text is cut to 35 characters and then trimmed, so short values carry no
                     // trailing spaces. A 40-character name keeps its first 35 characters.
                     callaza_l_sTmpValue2 = callaza_l_dRow["CardName"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPInfo["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPInfo["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPInfo["country"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPBankInfo["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPBankInfo["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPBankInfo["city"].ToString().Trim();
                     // When the bank city is blank after trimming, the branch is used in its place.
                     callaza_l_sTmpValue2 = callaza_l_sTmpValue2 == "" ? callaza_l_htBPBankInfo["branch"].ToString() : callaza_l_sTmpValue2;
                     callaza_l_sTmpValue2 = callaza_l_sTmpValue2.PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_htBPBankInfo["country"].ToString().PadRight(35, ' ').Substring(0, 35).Trim().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // The symbols carry "VS:", "SS:" and "KS:" labels, and Avizo takes precedence
                     // over VarSym as in the domestic file.
                     if (callaza_l_dRow["Avizo"].ToString() != "")
                         callaza_l_sTmpValue2 = "VS:" + callaza_l_dRow["Avizo"].ToString().PadLeft(10, '0').Substring(0, 10);
                     else
                         callaza_l_sTmpValue2 = "VS:" + callaza_l_dRow["VarSym"].ToString().PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = "SS:" + callaza_l_dRow["SpecSym"].ToString().PadLeft(10, '0').Substring(0, 10);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = "KS:" + callaza_l_dRow["ConsSym"].ToString().PadLeft(4, '0').Substring(0, 4);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = callaza_l_dRow["Pozn"].ToString().ToUpper();
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     // Charges is right-padded or cut to exactly three characters.
                     callaza_l_sTmpValue2 = callaza_l_dRow["Charges"].ToString().PadRight(3, ' ').Substring(0, 3);
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                     callaza_l_sTmpValue2 = "1";
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
 
                     // The last field is three symbol digits, "N", the partner's country code and
                     // "1". ConsSym is padded to four and its first digit dropped, so "8" gives
@@ -361,7 +361,7 @@ namespace CALLAZA.BANKA
                     callaza_l_sTmpValue2 += "N";
                     callaza_l_sTmpValue2 += callaza_l_htBPInfo["countrycode"].ToString();
                     callaza_l_sTmpValue2 += "1";
-                    callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart;
+                    callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote;
 
                     callaza_l_sTmpValue = CALLAZA_m_PrekodujRetazec(callaza_l_sTmpValue, "", false);
 
@@ -374,7 +374,7 @@ namespace CALLAZA.BANKA
                 callaza_l_sTmpValue2 = "9";
                 callaza_l_sTmpValue += callaza_l_sTmpValue2 + callaza_l_sSep;
                 callaza_l_sTmpValue2 = callaza_l_iCounter.ToString().PadLeft(3, '0');
-                callaza_l_sTmpValue += callaza_l_sStart + callaza_l_sTmpValue2 + callaza_l_sStart + callaza_l_sSep;
+                callaza_l_sTmpValue += callaza_l_sQuote + callaza_l_sTmpValue2 + callaza_l_sQuote + callaza_l_sSep;
                 callaza_l_sTmpValue2 = CALLAZA_m_TransformNumberToString(callaza_l_dTotalSum, 2);
                 callaza_l_sTmpValue += callaza_l_sTmpValue2;
 

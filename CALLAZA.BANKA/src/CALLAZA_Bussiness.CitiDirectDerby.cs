@@ -62,7 +62,7 @@ namespace CALLAZA.BANKA
             {
                 int callaza_l_iCounter = 0;
                 string callaza_l_sOut;
-                string callaza_l_sDate;
+                string callaza_l_sValue;
                 string callaza_l_sTemp;
                 DataTable callaza_l_dtData =
                     new DataTable();
@@ -189,11 +189,11 @@ namespace CALLAZA.BANKA
                     // DueDate must come from the query as text of at least eight characters in
                     // yyyyMMdd order. Characters 6-7, 4-5 and 2-3 become dd/MM/yy. A shorter value
                     // throws, and the export fails through the catch.
-                    callaza_l_sDate = callaza_l_drRow["DueDate"].ToString();
+                    callaza_l_sValue = callaza_l_drRow["DueDate"].ToString();
                     callaza_l_sOut =
-                        callaza_l_sDate.Substring(6, 2) + "/" +
-                        callaza_l_sDate.Substring(4, 2) + "/" +
-                        callaza_l_sDate.Substring(2, 2);
+                        callaza_l_sValue.Substring(6, 2) + "/" +
+                        callaza_l_sValue.Substring(4, 2) + "/" +
+                        callaza_l_sValue.Substring(2, 2);
                     callaza_l_w.WriteLine(callaza_l_sOut);
 
                     // Customer reference -- unique identifier for each transaction                   
@@ -278,12 +278,12 @@ namespace CALLAZA.BANKA
                     // Mailing name
                     callaza_l_sTemp = "15";
                     callaza_l_w.WriteLine(callaza_l_sTemp);
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_drRow["CardName"].ToString().PadRight(20, ' ').Substring(0, 20).Trim();
                     // The name is cut to 20 characters before CALLAZA_m_PrekodujRetazec. The
                     // writer is ASCII, so any character still outside ASCII is written as '?'.
                     callaza_l_sOut =
-                        CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                        CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                     callaza_l_w.WriteLine(callaza_l_sOut);
 
                     // format platitela
@@ -313,9 +313,9 @@ namespace CALLAZA.BANKA
                         callaza_l_w.WriteLine(callaza_l_sTemp);
 
                         // hlaska pre odosielatela ==> POZNAMKA        
-                        callaza_l_sDate = callaza_l_drRow["Pozn"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
+                        callaza_l_sValue = callaza_l_drRow["Pozn"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
 
                         // vyplnaj prvy riadok, ostatne nema zmysel
@@ -419,7 +419,7 @@ namespace CALLAZA.BANKA
             {
                 int callaza_l_iCounter = 0;
                 string callaza_l_sOut;
-                string callaza_l_sDate;
+                string callaza_l_sValue;
                 string callaza_l_sTemp;
                 DataTable callaza_l_dtData =
                     new DataTable();
@@ -564,11 +564,11 @@ namespace CALLAZA.BANKA
                     // Transaction requested due date					
                     callaza_l_sTemp = "6";
                     callaza_l_w.WriteLine(callaza_l_sTemp);
-                    callaza_l_sDate = callaza_l_drRow["DueDate"].ToString();
+                    callaza_l_sValue = callaza_l_drRow["DueDate"].ToString();
                     callaza_l_sOut =
-                        callaza_l_sDate.Substring(6, 2) + "/" +
-                        callaza_l_sDate.Substring(4, 2) + "/" +
-                        callaza_l_sDate.Substring(2, 2);
+                        callaza_l_sValue.Substring(6, 2) + "/" +
+                        callaza_l_sValue.Substring(4, 2) + "/" +
+                        callaza_l_sValue.Substring(2, 2);
                     callaza_l_w.WriteLine(callaza_l_sOut);
 
                     // Debit account number					
@@ -591,10 +591,10 @@ namespace CALLAZA.BANKA
                     // Credit name (beneficiary						
                     callaza_l_sTemp = "9";
                     callaza_l_w.WriteLine(callaza_l_sTemp);
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_drRow["CardName"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
                     callaza_l_sOut =
-                        CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                        CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                     callaza_l_w.WriteLine(callaza_l_sOut);
 
                     //Credit address					
@@ -607,34 +607,34 @@ namespace CALLAZA.BANKA
                     int callaza_l_iLoop = 1;
 
                     // ak je v adrese ulica
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPInfo["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
 
                     // ak je v adrese mesto
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPInfo["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
 
                     // ak je v adrese stat
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPInfo["countrycode"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
@@ -656,45 +656,45 @@ namespace CALLAZA.BANKA
                     // record gets exactly four value lines after tag 11.
                     callaza_l_iLoop = 0;
                     // nazov banky
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPBankInfo["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
 
                     // adresa
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPBankInfo["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
 
                     // mesto
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPBankInfo["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
 
                     // stat
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_htBPBankInfo["countrycode"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
-                    if (callaza_l_sDate != "")
+                    if (callaza_l_sValue != "")
                     {
                         callaza_l_sOut =
-                            CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                            CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                         callaza_l_w.WriteLine(callaza_l_sOut);
                         callaza_l_iLoop++;
                     }
@@ -753,12 +753,12 @@ namespace CALLAZA.BANKA
                     // Details of Payment Line 1					
                     callaza_l_sTemp = "19";
                     callaza_l_w.WriteLine(callaza_l_sTemp);
-                    callaza_l_sDate =
+                    callaza_l_sValue =
                         callaza_l_drRow["Pozn"].ToString().PadRight(35, ' ').Substring(0, 35).Trim();
                     // Unlike the other tagged format, this field is always written, and it is
                     // empty when Pozn is empty.
                     callaza_l_sOut =
-                        CALLAZA_m_PrekodujRetazec(callaza_l_sDate, "", false);
+                        CALLAZA_m_PrekodujRetazec(callaza_l_sValue, "", false);
                     callaza_l_w.WriteLine(callaza_l_sOut);
 
                     // Details of Payment Line 2					

@@ -376,12 +376,12 @@ namespace CALLAZA.BANKA
                 int idx = 0;
                 string sOut;
                 string sVal = "";
-                string sChar = "\"";
+                string sQuote = "\"";
                 string sComma = ",";
                 // Character code 27 (ESC, decimal) is used as the line separator inside a quoted
                 // multi-line field, so name, address and remittance parts stay within one CSV
-                // cell; it is not a carriage return despite the name.
-                string sCR = Convert.ToString((char)027);
+                // cell.
+                string sEsc = Convert.ToString((char)027);
                 DataTable dtDetails = new DataTable();
                 Hashtable htTmpBP;
                 Hashtable htTmpMyBank;
@@ -431,31 +431,31 @@ namespace CALLAZA.BANKA
                     // Each payment is one CSV line of quoted fields; multi-part fields open a
                     // quote once, join parts with ESC and close the quote only after the last
                     // part.
-                    sOut = sOut + sChar + row["CardName"].ToString().PadRight(20, ' ').Substring(0, 20).Trim() + sChar + sComma;
+                    sOut = sOut + sQuote + row["CardName"].ToString().PadRight(20, ' ').Substring(0, 20).Trim() + sQuote + sComma;
                     // RECV_NAM
-                    sOut = sOut + sChar + htTmpBP["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + sQuote + htTmpBP["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // RECV_ADD1
-                    sOut = sOut + htTmpBP["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + htTmpBP["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // RECV_ADD2
-                    sOut = sOut + htTmpBP["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + htTmpBP["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // RECV_ADD3
-                    sOut = sOut + htTmpBP["countrycode"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sChar + sComma;
+                    sOut = sOut + htTmpBP["countrycode"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sQuote + sComma;
                     // RECV_ACCNO
-                    sOut = sOut + sChar + row["IBAN"].ToString().Replace(" ", "").PadRight(34, ' ').Substring(0, 34).Trim() + sChar + sComma;
+                    sOut = sOut + sQuote + row["IBAN"].ToString().Replace(" ", "").PadRight(34, ' ').Substring(0, 34).Trim() + sQuote + sComma;
                     // RECV_BNA_NAM
-                    sOut = sOut + sChar + htTmpBPBank["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + sQuote + htTmpBPBank["name"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // RECV_BNA_ADD1
-                    sOut = sOut + htTmpBPBank["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + htTmpBPBank["street"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // RECV_BNA_ADD2
-                    sOut = sOut + htTmpBPBank["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + htTmpBPBank["city"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // RECV_BNA_ADD3
-                    sOut = sOut + htTmpBPBank["countrycode"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sChar + sComma;
+                    sOut = sOut + htTmpBPBank["countrycode"].ToString().PadRight(35, ' ').Substring(0, 35).Trim() + sQuote + sComma;
                     // RECV_BNA_SWIFTCODE
-                    sOut = sOut + sChar + htTmpBPBank["swift"].ToString().PadRight(11, ' ').Substring(0, 11).Trim() + sChar + sComma;
+                    sOut = sOut + sQuote + htTmpBPBank["swift"].ToString().PadRight(11, ' ').Substring(0, 11).Trim() + sQuote + sComma;
                     // CURRENCY
-                    sOut = sOut + sChar + row["DocCur"].ToString().PadRight(3, ' ').Substring(0, 3) + sChar + sComma;
+                    sOut = sOut + sQuote + row["DocCur"].ToString().PadRight(3, ' ').Substring(0, 3) + sQuote + sComma;
                     // AMOUNT
-                    sOut = sOut + sChar + CALLAZA_m_TransformNumberToString(CALLAZA_m_ParseDecimal(row["Amount"].ToString()), 2).Replace(".", ",") + sChar + sComma;
+                    sOut = sOut + sQuote + CALLAZA_m_TransformNumberToString(CALLAZA_m_ParseDecimal(row["Amount"].ToString()), 2).Replace(".", ",") + sQuote + sComma;
                     // PURPOSE
                     if (row["ConsSym"].ToString() != "")
                     {
@@ -490,35 +490,35 @@ namespace CALLAZA.BANKA
                     // BENEF_ACCNO
                     sOut = sOut + "1" + sComma;
                     // ORD_ACCNO
-                    sOut = sOut + sChar + htTmpMyBank["account"].ToString() + sChar + sComma;
+                    sOut = sOut + sQuote + htTmpMyBank["account"].ToString() + sQuote + sComma;
                     // RMTINF
-                    sOut = sOut + sChar + ("ID: " + htTmpBP["id"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + sQuote + ("ID: " + htTmpBP["id"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // The advice number takes the place of the variable symbol when present.
                     if (row["Avizo"].ToString() != "")
                     {
-                        sOut = sOut + ("VS: " + row["Avizo"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                        sOut = sOut + ("VS: " + row["Avizo"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     }
                     else
                     {
-                        sOut = sOut + ("VS: " + row["VarSym"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                        sOut = sOut + ("VS: " + row["VarSym"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     }
-                    sOut = sOut + ("SS: " + row["SpecSym"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sCR;
+                    sOut = sOut + ("SS: " + row["SpecSym"].ToString()).PadRight(35, ' ').Substring(0, 35).Trim() + sEsc;
                     // KS_SYM
-                    sOut = sOut + "" + sChar + sComma;
+                    sOut = sOut + "" + sQuote + sComma;
                     // DUE_DATE
                     sOut = sOut + CALLAZA_m_Date1To2(row["DueDate"].ToString(), ".", false) + sComma;
                     // MIS_INFO_1
-                    sOut = sOut + sChar + "" + sChar + sComma;
+                    sOut = sOut + sQuote + "" + sQuote + sComma;
                     // MIS_INFO_2
-                    sOut = sOut + sChar + "" + sChar + sComma;
+                    sOut = sOut + sQuote + "" + sQuote + sComma;
                     // MIS_INFO_3
-                    sOut = sOut + sChar + "" + sChar + sComma;
+                    sOut = sOut + sQuote + "" + sQuote + sComma;
                     // MIS_INFO_4
-                    sOut = sOut + sChar + "" + sChar + sComma;
+                    sOut = sOut + sQuote + "" + sQuote + sComma;
                     // NOTE_TO_RECV
-                    sOut = sOut + sChar + row["Pozn"].ToString().Replace(sChar, sChar + sChar) + sChar + sComma;
+                    sOut = sOut + sQuote + row["Pozn"].ToString().Replace(sQuote, sQuote + sQuote) + sQuote + sComma;
                     // BENEF_UID
-                    sOut = sOut + sChar + "" + sChar;
+                    sOut = sOut + sQuote + "" + sQuote;
 
                     // The writer uses ASCII encoding, so any non-ASCII character in names or
                     // addresses is written as '?'.

@@ -43,9 +43,9 @@ namespace CALLAZA.BANKA
             DataTable oaRecords_PLPR = null;
             DataTable oaRecords_Sepa = null;
 
-            int iErrNr;
+            int iPmtInfNr;
 
-            string s2;
+            string sFileNo;
 
             decimal dGEtot;
             string sErrNrStr;                        
@@ -64,7 +64,7 @@ namespace CALLAZA.BANKA
             string m_IDNumber;
 
             string m_Created_on;
-            string m_MsgIDPrefix;
+            string m_CompanyName;
             string m_PmtInfIDPrefix;
 
             XmlDocument xmlDoc;
@@ -74,9 +74,9 @@ namespace CALLAZA.BANKA
             XmlDocumentFragment xmlDocFragment3;
 
 
-            String s1;
-            String s3;
-            String s4;
+            String sPmtInfXml;
+            String sQuote;
+            String sXml;
             String sTxInf;
             String sDueDate;
             Int32 i1;
@@ -84,7 +84,7 @@ namespace CALLAZA.BANKA
 
             try
             {
-                iErrNr = 0;
+                iPmtInfNr = 0;
 
                 sQ = "";
 
@@ -121,22 +121,22 @@ namespace CALLAZA.BANKA
                 // The last callaza_a_iLength characters of the file name make the file's sequence
                 // part of every ID. If the name is shorter than that, Substring throws and the
                 // catch path deletes the batch.
-                s2 = callaza_a_sFileName.Substring(callaza_a_sFileName.Length - callaza_a_iLength);
+                sFileNo = callaza_a_sFileName.Substring(callaza_a_sFileName.Length - callaza_a_iLength);
                 callaza_a_sOutputFile = callaza_a_sPathOut + callaza_a_sFileName + callaza_a_sExt;
 
                 oMyBankInfo = CALLAZA_m_GetMyBankInfo(callaza_a_sPayMethCod);
 
-                s3 = "\"";
+                sQuote = "\"";
 
                 i1 = 35;
                 iMaxLen = 70;
 
                 CALLAZA_m_GetAdminInfo("CompanyName", ref sQ);
-                m_MsgIDPrefix = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(sQ), "", false);
+                m_CompanyName = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(sQ), "", false);
                 // Padding before Substring keeps the cut from throwing on short names. An
                 // 80-character name ends up as its first 70 characters, and a 12-character name
                 // comes back unchanged after Trim.
-                m_MsgIDPrefix = m_MsgIDPrefix.PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim();
+                m_CompanyName = m_CompanyName.PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim();
 
                 CALLAZA_m_GetCompanyAddresses(out m_Adress1, out m_Adress2, out m_Adress3, true);
 
@@ -153,64 +153,64 @@ namespace CALLAZA.BANKA
                 // The prefix is the local time as yyyyMMdd-HHmmss, then a dash and the file
                 // sequence. MsgId, PmtInfId and InstrId are all built from it, so they share one
                 // timestamp within a file.
-                m_PmtInfIDPrefix = DateTime.Now.ToString("yyyyMMdd-HHmmss") + "-" + s2;
+                m_PmtInfIDPrefix = DateTime.Now.ToString("yyyyMMdd-HHmmss") + "-" + sFileNo;
 
                 xmlDoc = new XmlDocument();
 
-                s4 = "<?xml version='1.0' encoding='UTF-8'?>";
-                s4 += "<Document xmlns='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03' ";
-                s4 += "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' ";
-                s4 += "xsi:schemaLocation='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03 pain.001.001.03.xsd'>";
-                s4 += "</Document>";
+                sXml = "<?xml version='1.0' encoding='UTF-8'?>";
+                sXml += "<Document xmlns='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03' ";
+                sXml += "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' ";
+                sXml += "xsi:schemaLocation='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03 pain.001.001.03.xsd'>";
+                sXml += "</Document>";
 
-                xmlDoc.LoadXml(s4);
+                xmlDoc.LoadXml(sXml);
                 xmlRoot = xmlDoc.DocumentElement;
 
                 xmlDocFragment1 = xmlDoc.CreateDocumentFragment();
                 xmlDocFragment2 = xmlDoc.CreateDocumentFragment();
 
-                s4 = "<GrpHdr>";
+                sXml = "<GrpHdr>";
 
                 sQ = "MS-" + m_PmtInfIDPrefix;
 
-                s4 += "<MsgId>" + sQ + "-" + _sAddonVersionNum + "N</MsgId>";
+                sXml += "<MsgId>" + sQ + "-" + _sAddonVersionNum + "N</MsgId>";
 
-                s4 += "<CreDtTm>" + m_Created_on + "</CreDtTm>";
+                sXml += "<CreDtTm>" + m_Created_on + "</CreDtTm>";
 
                 // NbOfTxs counts every payment row. Transactions are written only for rows whose
                 // DueDate matches a row of the due-date query, so both queries must cover the same
                 // dates for the header to match the body.
                 sQ = oaRecords_PLPR.Rows.Count.ToString();
-                s4 += "<NbOfTxs>" + sQ + "</NbOfTxs>";
+                sXml += "<NbOfTxs>" + sQ + "</NbOfTxs>";
 
                 // CtrlSum comes from its own query, not from adding up the written amounts, so
                 // that query must agree with the Amount values of the payment rows.
                 sQ = CALLAZA_m_TransformNumberToString(dGEtot, 2);
-                s4 += "<CtrlSum>" + sQ + "</CtrlSum>";
+                sXml += "<CtrlSum>" + sQ + "</CtrlSum>";
 
-                s4 += "<InitgPty>";
-                s4 += "<Nm>" + m_MsgIDPrefix + "</Nm>";
+                sXml += "<InitgPty>";
+                sXml += "<Nm>" + m_CompanyName + "</Nm>";
 
                 // The whole address block is left out when all three lines are empty. A third
                 // address line only counts toward this test and is never written.
                 if ((m_Adress1 + m_Adress2 + m_Adress3) != "")
                 {
-                    s4 += "<PstlAdr>";
-                    s4 += "<Ctry>" + m_Country + "</Ctry>";
+                    sXml += "<PstlAdr>";
+                    sXml += "<Ctry>" + m_Country + "</Ctry>";
 
                     if (m_Adress1 != "")
-                        s4 += "<AdrLine>" + m_Adress1 + "</AdrLine>";
+                        sXml += "<AdrLine>" + m_Adress1 + "</AdrLine>";
 
                     if (m_Adress2 != "")
-                        s4 += "<AdrLine>" + m_Adress2 + "</AdrLine>";
+                        sXml += "<AdrLine>" + m_Adress2 + "</AdrLine>";
 
-                    s4 += "</PstlAdr>";
+                    sXml += "</PstlAdr>";
                 }
 
                 // IDCAO
-                s4 += "<Id>";
-                s4 += "<OrgId>";
-                s4 += "<Othr>";
+                sXml += "<Id>";
+                sXml += "<OrgId>";
+                sXml += "<Othr>";
 
                 CALLAZA_m_GetAdminInfo("AdditionalIdNumber", ref sQ);
                 m_IDNumber = sQ;
@@ -219,22 +219,22 @@ namespace CALLAZA.BANKA
                 // 10 characters are kept. "12 345" becomes "0000012345", and a 12-digit value
                 // loses its last two digits.
                 m_IDNumber = m_IDNumber.Replace(" ", "").PadLeft(10, '0').Substring(0, 10);
-                s4 += "<Id>" + m_IDNumber + "</Id>";
+                sXml += "<Id>" + m_IDNumber + "</Id>";
 
-                s4 += "</Othr>";
-                s4 += "</OrgId>";
-                s4 += "</Id>";
+                sXml += "</Othr>";
+                sXml += "</OrgId>";
+                sXml += "</Id>";
 
-                s4 += "</InitgPty>";
+                sXml += "</InitgPty>";
 
-                s4 += "</GrpHdr>";
+                sXml += "</GrpHdr>";
 
-                xmlDocFragment2.InnerXml = s4;
+                xmlDocFragment2.InnerXml = sXml;
 
 
                 xmlDocFragment3 = xmlDoc.CreateDocumentFragment();
 
-                s1 = "";
+                sPmtInfXml = "";
                 foreach (DataRow drDataRow1 in oaRecords_Sepa.Rows)
                 {
 
@@ -244,7 +244,7 @@ namespace CALLAZA.BANKA
 
                     // The group counter starts at 1 for the first due date. It makes PmtInfId
                     // unique within the file and is also the middle part of each InstrId.
-                    iErrNr++;
+                    iPmtInfNr++;
 
                     sDueDate = drDataRow1["DueDate"].ToString();
 
@@ -263,16 +263,16 @@ namespace CALLAZA.BANKA
                         oBankInfo = CALLAZA_m_GetBPBankInfo(drDataRow2);
 
 
-                        s4 = "<CdtTrfTxInf>";
+                        sXml = "<CdtTrfTxInf>";
 
 
                         ///     PmtId *
-                        s4 += "<PmtId>";
+                        sXml += "<PmtId>";
 
                         // InstrId has the form IN-prefix-group-item. The item count restarts at 1
                         // in each group, so the second payment of the third group ends in -3-2.
-                        sQ = "IN-" + m_PmtInfIDPrefix + "-" + iErrNr.ToString() + "-" + i1.ToString();
-                        s4 += "<InstrId>" + sQ + "</InstrId>";
+                        sQ = "IN-" + m_PmtInfIDPrefix + "-" + iPmtInfNr.ToString() + "-" + i1.ToString();
+                        sXml += "<InstrId>" + sQ + "</InstrId>";
 
                         sQ = "";
                         // The VS part takes Avizo when it is present and otherwise VarSym, padded
@@ -296,70 +296,70 @@ namespace CALLAZA.BANKA
                         else
                             sQ += "/KS";
 
-                        s4 += "<EndToEndId>" + sQ + "</EndToEndId>";
+                        sXml += "<EndToEndId>" + sQ + "</EndToEndId>";
 
-                        s4 += "</PmtId>";
+                        sXml += "</PmtId>";
 
                         ///     Amt *
-                        s4 += "<Amt>";
+                        sXml += "<Amt>";
 
                         sQ = drDataRow2["DocCur"].ToString();
-                        // s3 holds a double quote, used to quote the Ccy attribute.
-                        s4 += "<InstdAmt Ccy=" + s3 + sQ + s3 + ">";
+                        // sQuote holds a double quote, used to quote the Ccy attribute.
+                        sXml += "<InstdAmt Ccy=" + sQuote + sQ + sQuote + ">";
 
                         // The amount is parsed and written with two decimals, for example 1500
                         // becomes 1500.00.
                         sQ = CALLAZA_m_TransformNumberToString(CALLAZA_m_ParseDecimal(drDataRow2["Amount"].ToString()), 2);
-                        s4 += sQ + "</InstdAmt>";
+                        sXml += sQ + "</InstdAmt>";
 
-                        s4 += "</Amt>";
+                        sXml += "</Amt>";
 
 
                         ///     ChrgBr *
 
                         sQ = drDataRow2["Charges"].ToString();
-                        s4 += "<ChrgBr>" + sQ + "</ChrgBr>";
+                        sXml += "<ChrgBr>" + sQ + "</ChrgBr>";
 
 
                         ///     CdtrAgt *
-                        s4 += "<CdtrAgt>";
+                        sXml += "<CdtrAgt>";
 
-                        s4 += "<FinInstnId>";
+                        sXml += "<FinInstnId>";
 
                         sQ = oBankInfo["swift"].ToString();
-                        s4 += "<BIC>" + sQ + "</BIC>";
+                        sXml += "<BIC>" + sQ + "</BIC>";
 
-                        s4 += "</FinInstnId>";
+                        sXml += "</FinInstnId>";
 
-                        s4 += "</CdtrAgt>";
+                        sXml += "</CdtrAgt>";
 
 
                         ///     Cdtr 0/1*
-                        s4 += "<Cdtr>";
+                        sXml += "<Cdtr>";
 
                         sQ = drDataRow2["CardName"].ToString();
                         // The payee name is cleaned and cut to 70 characters like the company
                         // name.
                         sQ = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(sQ).PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim(), "", false);
 
-                        s4 += "<Nm>" + sQ + "</Nm>";
+                        sXml += "<Nm>" + sQ + "</Nm>";
 
-                        s4 += "</Cdtr>";
+                        sXml += "</Cdtr>";
 
 
                         ///     CdtrAcct *
-                        s4 += "<CdtrAcct>";
+                        sXml += "<CdtrAcct>";
 
-                        s4 += "<Id>";
+                        sXml += "<Id>";
 
                         // Spaces are removed because the IBAN element does not allow them.
                         sQ = drDataRow2["IBAN"].ToString().Replace(" ", "");
-                        s4 += "<IBAN>" + sQ + "</IBAN>";
+                        sXml += "<IBAN>" + sQ + "</IBAN>";
 
-                        s4 += "</Id>";
+                        sXml += "</Id>";
 
 
-                        s4 += "</CdtrAcct>";
+                        sXml += "</CdtrAcct>";
 
 
                         ///     RmtInf 0/1*
@@ -367,121 +367,121 @@ namespace CALLAZA.BANKA
                         // RmtInf is written only when the note is not empty after cleaning.
                         if (sQ != "")
                         {
-                            s4 += "<RmtInf>";
+                            sXml += "<RmtInf>";
 
-                            s4 += "<Ustrd>" + sQ + "</Ustrd>";
+                            sXml += "<Ustrd>" + sQ + "</Ustrd>";
 
-                            s4 += "</RmtInf>";
+                            sXml += "</RmtInf>";
 
                         }
 
 
                         ///     CdtTrfTxInf
 
-                        s4 += "</CdtTrfTxInf>";
+                        sXml += "</CdtTrfTxInf>";
 
-                        sTxInf += s4;
+                        sTxInf += sXml;
 
                     } // foreach(DataRow drDataRow2 in DataRows)
 
                     
                     ///    PmtInf *  
                     
-                    s4 = "<PmtInf>";
+                    sXml = "<PmtInf>";
 
-                    sQ = "PM-" + m_PmtInfIDPrefix + "-" + iErrNr.ToString();
+                    sQ = "PM-" + m_PmtInfIDPrefix + "-" + iPmtInfNr.ToString();
 
-                    s4 += "<PmtInfId>" + sQ + "</PmtInfId>";
-
-
-                    s4 += "<PmtMtd>TRF</PmtMtd>";
-
-                    s4 += "<BtchBookg>false</BtchBookg>";
+                    sXml += "<PmtInfId>" + sQ + "</PmtInfId>";
 
 
-                    s4 += "<PmtTpInf>";
-                    s4 += "<InstrPrty>NORM</InstrPrty>";
-                    s4 += "<SvcLvl>";
-                    s4 += "<Cd>SEPA</Cd>";
-                    s4 += "</SvcLvl>";
-                    s4 += "</PmtTpInf>";
+                    sXml += "<PmtMtd>TRF</PmtMtd>";
+
+                    sXml += "<BtchBookg>false</BtchBookg>";
+
+
+                    sXml += "<PmtTpInf>";
+                    sXml += "<InstrPrty>NORM</InstrPrty>";
+                    sXml += "<SvcLvl>";
+                    sXml += "<Cd>SEPA</Cd>";
+                    sXml += "</SvcLvl>";
+                    sXml += "</PmtTpInf>";
 
 
                     sQ = CALLAZA_m_DateToSep(sDueDate, @"-");
-                    s4 += "<ReqdExctnDt>" + sQ + "</ReqdExctnDt>";
+                    sXml += "<ReqdExctnDt>" + sQ + "</ReqdExctnDt>";
 
 
-                    s4 += "<Dbtr>";
+                    sXml += "<Dbtr>";
 
-                    s4 += "<Nm>" + m_MsgIDPrefix + "</Nm>";
+                    sXml += "<Nm>" + m_CompanyName + "</Nm>";
 
                     if ((m_Adress1 + m_Adress2 + m_Adress3) != "")
                     {
-                        s4 += "<PstlAdr>";
-                        s4 += "<Ctry>" + m_Country + "</Ctry>";
+                        sXml += "<PstlAdr>";
+                        sXml += "<Ctry>" + m_Country + "</Ctry>";
                         if (m_Adress1 != "")
                         {
-                            s4 += "<AdrLine>" + m_Adress1 + "</AdrLine>";
+                            sXml += "<AdrLine>" + m_Adress1 + "</AdrLine>";
                         }
                         if (m_Adress2 != "")
                         {
-                            s4 += "<AdrLine>" + m_Adress2 + "</AdrLine>";
+                            sXml += "<AdrLine>" + m_Adress2 + "</AdrLine>";
                         }
-                        s4 += "</PstlAdr>";
+                        sXml += "</PstlAdr>";
                     }
 
-                    s4 += "</Dbtr>";
+                    sXml += "</Dbtr>";
 
 
-                    s4 += "<DbtrAcct>";
+                    sXml += "<DbtrAcct>";
 
-                    s4 += "<Id>";
+                    sXml += "<Id>";
 
                     sQ = oMyBankInfo["iban"].ToString().Replace(" ", "");
 
-                    s4 += "<IBAN>" + sQ + "</IBAN>";
-                    s4 += "</Id>";
+                    sXml += "<IBAN>" + sQ + "</IBAN>";
+                    sXml += "</Id>";
 
-                    s4 += "</DbtrAcct>";
+                    sXml += "</DbtrAcct>";
 
 
-                    s4 += "<DbtrAgt>";
-                    s4 += "<FinInstnId>";
+                    sXml += "<DbtrAgt>";
+                    sXml += "<FinInstnId>";
 
                     sQ = oMyBankInfo["swift"].ToString();
-                    s4 += "<BIC>" + sQ + "</BIC>";
+                    sXml += "<BIC>" + sQ + "</BIC>";
 
                     sQ = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(oMyBankInfo["bankname"].ToString()).PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim(), "", false);
-                    s4 += "<Nm>" + sQ + "</Nm>";
+                    sXml += "<Nm>" + sQ + "</Nm>";
 
-                    s4 += "</FinInstnId>";
-                    s4 += "</DbtrAgt>";
-
-
-                    s4 += sTxInf;
+                    sXml += "</FinInstnId>";
+                    sXml += "</DbtrAgt>";
 
 
-                    s4 += "</PmtInf>";
+                    sXml += sTxInf;
 
-                    s1 += s4;
+
+                    sXml += "</PmtInf>";
+
+                    sPmtInfXml += sXml;
 
 
                 } // foreach (DataRow drDataRow1 in oaRecords_Sepa.Rows)
 
                 // Setting InnerXml parses the built text. Malformed markup throws an XmlException
                 // here, before any file exists, and the batch is then deleted.
-                xmlDocFragment3.InnerXml = s1;
+                xmlDocFragment3.InnerXml = sPmtInfXml;
 
-                s4 = "<CstmrCdtTrfInitn>";
+                sXml = "<CstmrCdtTrfInitn>";
 
-                s4 += xmlDocFragment2.InnerXml;
+                sXml += xmlDocFragment2.InnerXml;
 
-                s4 += xmlDocFragment3.InnerXml;
+                sXml += xmlDocFragment3.InnerXml;
 
-                s4 += "</CstmrCdtTrfInitn>";
+                sXml += "</CstmrCdtTrfInitn>";
 
 
-                xmlDocFragment1.InnerXml = s4;
+                xmlDocFragment1.InnerXml = sXml;
                 xmlRoot.InnerXml = xmlDocFragment1.InnerXml;
 
                 // The file is created only at this point, so a failure earlier leaves writer null
@@ -570,9 +570,9 @@ namespace CALLAZA.BANKA
             DataTable oaRecords_PLPR = null;
             DataTable oaRecords_Sepa = null;
 
-            int iErrNr;
+            int iPmtInfNr;
 
-            string s2;
+            string sFileNo;
 
             decimal dGEtot;
             string sErrNrStr;
@@ -590,7 +590,7 @@ namespace CALLAZA.BANKA
             string m_Country;
 
             string m_Created_on;
-            string m_MsgIDPrefix;
+            string m_CompanyName;
             string m_PmtInfIDPrefix;
 
 
@@ -601,9 +601,9 @@ namespace CALLAZA.BANKA
             XmlDocumentFragment xmlDocFragment3;
 
 
-            String s1;
-            String s3;
-            String s4;
+            String sPmtInfXml;
+            String sQuote;
+            String sXml;
             String sTxInf;
             String sDueDate;
             Int32 i1;
@@ -613,7 +613,7 @@ namespace CALLAZA.BANKA
 
             try
             {
-                iErrNr = 0;
+                iPmtInfNr = 0;
 
                 sQ = "";
 
@@ -648,22 +648,22 @@ namespace CALLAZA.BANKA
                 // The last callaza_a_iLength characters of the file name make the file's sequence
                 // part of every ID. If the name is shorter than that, Substring throws and the
                 // catch path deletes the batch.
-                s2 = callaza_a_sFileName.Substring(callaza_a_sFileName.Length - callaza_a_iLength);
+                sFileNo = callaza_a_sFileName.Substring(callaza_a_sFileName.Length - callaza_a_iLength);
                 callaza_a_sOutputFile = callaza_a_sPathOut + callaza_a_sFileName + callaza_a_sExt;
 
                 oMyBankInfo = CALLAZA_m_GetMyBankInfo(callaza_a_sPayMethCod);
 
-                s3 = "\"";
+                sQuote = "\"";
 
                 i1 = 35;
                 iMaxLen = 70;
 
                 CALLAZA_m_GetAdminInfo("CompanyName", ref sQ);
-                m_MsgIDPrefix = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(sQ), "", false);
+                m_CompanyName = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(sQ), "", false);
                 // Padding before Substring keeps the cut from throwing on short names. An
                 // 80-character name ends up as its first 70 characters, and a 12-character name
                 // comes back unchanged after Trim.
-                m_MsgIDPrefix = m_MsgIDPrefix.PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim();
+                m_CompanyName = m_CompanyName.PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim();
 
                 CALLAZA_m_GetCompanyAddresses(out m_Adress1, out m_Adress2, out m_Adress3, true);
 
@@ -680,17 +680,17 @@ namespace CALLAZA.BANKA
                 // The prefix is the local time as yyyyMMdd-HHmmss, then a dash and the file
                 // sequence. MsgId, PmtInfId and InstrId are all built from it, so they share one
                 // timestamp within a file.
-                m_PmtInfIDPrefix = DateTime.Now.ToString("yyyyMMdd-HHmmss") + "-" + s2;
+                m_PmtInfIDPrefix = DateTime.Now.ToString("yyyyMMdd-HHmmss") + "-" + sFileNo;
 
                 xmlDoc = new XmlDocument();
 
-                s4 = "<?xml version='1.0' encoding='UTF-8'?>";
-                s4 += "<Document xmlns='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03' ";
-                s4 += "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' ";
-                s4 += "xsi:schemaLocation='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03 pain.001.001.03.xsd'>";
-                s4 += "</Document>";
+                sXml = "<?xml version='1.0' encoding='UTF-8'?>";
+                sXml += "<Document xmlns='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03' ";
+                sXml += "xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' ";
+                sXml += "xsi:schemaLocation='urn:iso:std:iso:20022:tech:xsd:pain.001.001.03 pain.001.001.03.xsd'>";
+                sXml += "</Document>";
 
-                xmlDoc.LoadXml(s4);
+                xmlDoc.LoadXml(sXml);
                 xmlRoot = xmlDoc.DocumentElement;
 
                 xmlDocFragment1 = xmlDoc.CreateDocumentFragment();
@@ -698,54 +698,54 @@ namespace CALLAZA.BANKA
 
 
                 ///     GrpHdr
-                s4 = "<GrpHdr>";
+                sXml = "<GrpHdr>";
 
                 sQ = "MS-" + m_PmtInfIDPrefix;
 
-                s4 += "<MsgId>" + sQ + "-" + _sAddonVersionNum + "N</MsgId>";
+                sXml += "<MsgId>" + sQ + "-" + _sAddonVersionNum + "N</MsgId>";
 
-                s4 += "<CreDtTm>" + m_Created_on + "</CreDtTm>";
+                sXml += "<CreDtTm>" + m_Created_on + "</CreDtTm>";
 
                 // NbOfTxs counts every payment row. Transactions are written only for rows whose
                 // DueDate matches a row of the due-date query, so both queries must cover the same
                 // dates for the header to match the body.
                 sQ = oaRecords_PLPR.Rows.Count.ToString();
-                s4 += "<NbOfTxs>" + sQ + "</NbOfTxs>";
+                sXml += "<NbOfTxs>" + sQ + "</NbOfTxs>";
 
                 sQ = CALLAZA_m_TransformNumberToString(dGEtot, 2);
                 
-                s4 += "<CtrlSum>" + sQ + "</CtrlSum>";
+                sXml += "<CtrlSum>" + sQ + "</CtrlSum>";
 
-                s4 += "<InitgPty>";
-                s4 += "<Nm>" + m_MsgIDPrefix + "</Nm>";
+                sXml += "<InitgPty>";
+                sXml += "<Nm>" + m_CompanyName + "</Nm>";
 
                 if ((m_Adress1 + m_Adress2 + m_Adress3) != "")
                 {
-                    s4 += "<PstlAdr>";
-                    s4 += "<Ctry>" + m_Country + "</Ctry>";
+                    sXml += "<PstlAdr>";
+                    sXml += "<Ctry>" + m_Country + "</Ctry>";
 
                     if (m_Adress1 != "")
-                        s4 += "<AdrLine>" + m_Adress1 + "</AdrLine>";
+                        sXml += "<AdrLine>" + m_Adress1 + "</AdrLine>";
 
                     if (m_Adress2 != "")
-                        s4 += "<AdrLine>" + m_Adress2 + "</AdrLine>";
+                        sXml += "<AdrLine>" + m_Adress2 + "</AdrLine>";
 
-                    s4 += "</PstlAdr>";
+                    sXml += "</PstlAdr>";
                 }
 
 
-                s4 += "</InitgPty>";
+                sXml += "</InitgPty>";
 
-                s4 += "</GrpHdr>";
+                sXml += "</GrpHdr>";
 
-                xmlDocFragment2.InnerXml = s4;
+                xmlDocFragment2.InnerXml = sXml;
 
 
 
                 ///     PmtInf
                 xmlDocFragment3 = xmlDoc.CreateDocumentFragment();
 
-                s1 = "";
+                sPmtInfXml = "";
                 foreach (DataRow drDataRow1 in oaRecords_Sepa.Rows)
                 {
                     ///    PmtInf *  
@@ -753,7 +753,7 @@ namespace CALLAZA.BANKA
 
                     // The group counter starts at 1 for the first due date. It makes PmtInfId
                     // unique within the file and is also the middle part of each InstrId.
-                    iErrNr++;
+                    iPmtInfNr++;
 
                     sDueDate = drDataRow1["DueDate"].ToString();
 
@@ -775,14 +775,14 @@ namespace CALLAZA.BANKA
                         oBankInfo = CALLAZA_m_GetBPBankInfo(drDataRow2);
 
 
-                        s4 = "<CdtTrfTxInf>";
+                        sXml = "<CdtTrfTxInf>";
 
 
                         ///     PmtId
-                        s4 += "<PmtId>";
+                        sXml += "<PmtId>";
 
-                        sQ = "IN-" + m_PmtInfIDPrefix + "-" + iErrNr.ToString() + "-" + i1.ToString();
-                        s4 += "<InstrId>" + sQ + "</InstrId>";
+                        sQ = "IN-" + m_PmtInfIDPrefix + "-" + iPmtInfNr.ToString() + "-" + i1.ToString();
+                        sXml += "<InstrId>" + sQ + "</InstrId>";
 
 
                         sQ = "";
@@ -806,60 +806,60 @@ namespace CALLAZA.BANKA
                             sQ += "/KS";
 
 
-                        s4 += "<EndToEndId>" + sQ + "</EndToEndId>";
+                        sXml += "<EndToEndId>" + sQ + "</EndToEndId>";
 
-                        s4 += "</PmtId>";
+                        sXml += "</PmtId>";
 
                         ///     Amt
-                        s4 += "<Amt>";
+                        sXml += "<Amt>";
 
                         sQ = drDataRow2["DocCur"].ToString();
-                        s4 += "<InstdAmt Ccy=" + s3 + sQ + s3 + ">";
+                        sXml += "<InstdAmt Ccy=" + sQuote + sQ + sQuote + ">";
 
                         sQ = CALLAZA_m_TransformNumberToString(CALLAZA_m_ParseDecimal(drDataRow2["Amount"].ToString()), 2);
-                        s4 += sQ + "</InstdAmt>";
+                        sXml += sQ + "</InstdAmt>";
 
-                        s4 += "</Amt>";
+                        sXml += "</Amt>";
 
 
                         ///     CdtrAgt
-                        s4 += "<CdtrAgt>";
+                        sXml += "<CdtrAgt>";
 
-                        s4 += "<FinInstnId>";
+                        sXml += "<FinInstnId>";
 
                         sQ = oBankInfo["swift"].ToString();
-                        s4 += "<BIC>" + sQ + "</BIC>";
+                        sXml += "<BIC>" + sQ + "</BIC>";
 
-                        s4 += "</FinInstnId>";
+                        sXml += "</FinInstnId>";
 
-                        s4 += "</CdtrAgt>";
+                        sXml += "</CdtrAgt>";
 
 
                         ///     Cdtr 
-                        s4 += "<Cdtr>";
+                        sXml += "<Cdtr>";
 
                         sQ = drDataRow2["CardName"].ToString();
                         // The payee name is cleaned and cut to 70 characters like the company
                         // name.
                         sQ = CALLAZA_m_PrekodujRetazec(CALLAZA_m_OcistiRetazecPreXML(sQ).PadRight(iMaxLen, ' ').Substring(0, iMaxLen).Trim(), "", false);
 
-                        s4 += "<Nm>" + sQ + "</Nm>";
+                        sXml += "<Nm>" + sQ + "</Nm>";
 
-                        s4 += "</Cdtr>";
+                        sXml += "</Cdtr>";
 
 
                         ///     CdtrAcct
-                        s4 += "<CdtrAcct>";
+                        sXml += "<CdtrAcct>";
 
-                        s4 += "<Id>";
+                        sXml += "<Id>";
 
                         sQ = drDataRow2["IBAN"].ToString().Replace(" ", "");
-                        s4 += "<IBAN>" + sQ + "</IBAN>";
+                        sXml += "<IBAN>" + sQ + "</IBAN>";
 
-                        s4 += "</Id>";
+                        sXml += "</Id>";
 
 
-                        s4 += "</CdtrAcct>";
+                        sXml += "</CdtrAcct>";
 
 
                         ///     RmtInf 
@@ -867,140 +867,140 @@ namespace CALLAZA.BANKA
                         // RmtInf is written only when the note is not empty after cleaning.
                         if (sQ != "")
                         {
-                            s4 += "<RmtInf>";
+                            sXml += "<RmtInf>";
 
-                            s4 += "<Ustrd>" + sQ + "</Ustrd>";
+                            sXml += "<Ustrd>" + sQ + "</Ustrd>";
 
-                            s4 += "</RmtInf>";
+                            sXml += "</RmtInf>";
 
                         }
 
 
                         ///     CdtTrfTxInf
 
-                        s4 += "</CdtTrfTxInf>";
+                        sXml += "</CdtTrfTxInf>";
 
-                        sTxInf += s4;
+                        sTxInf += sXml;
 
                     } // foreach(DataRow drDataRow2 in DataRows)
 
 
                     ///    PmtInf 
                     
-                    s4 = "<PmtInf>";
+                    sXml = "<PmtInf>";
 
 
                     ///     PmtInfId
-                    sQ = "PM-" + m_PmtInfIDPrefix + "-" + iErrNr.ToString();
+                    sQ = "PM-" + m_PmtInfIDPrefix + "-" + iPmtInfNr.ToString();
 
-                    s4 += "<PmtInfId>" + sQ + "</PmtInfId>";
+                    sXml += "<PmtInfId>" + sQ + "</PmtInfId>";
 
 
                     ///     PmtMtd
-                    s4 += "<PmtMtd>TRF</PmtMtd>";
+                    sXml += "<PmtMtd>TRF</PmtMtd>";
 
-                    s4 += "<BtchBookg>false</BtchBookg>";
+                    sXml += "<BtchBookg>false</BtchBookg>";
                     
                     // The per-group count is the number of rows that matched this due date.
                     sQ = DataRows.Length.ToString();
-                    s4 += "<NbOfTxs>" + sQ + "</NbOfTxs>";
+                    sXml += "<NbOfTxs>" + sQ + "</NbOfTxs>";
 
                     sQ = CALLAZA_m_TransformNumberToString(dGEtot1, 2);
-                    s4 += "<CtrlSum>" + sQ + "</CtrlSum>";
+                    sXml += "<CtrlSum>" + sQ + "</CtrlSum>";
 
 
-                    s4 += "<PmtTpInf>";
-                    s4 += "<SvcLvl>";
-                    s4 += "<Cd>SEPA</Cd>";
-                    s4 += "</SvcLvl>";
-                    s4 += "</PmtTpInf>";
+                    sXml += "<PmtTpInf>";
+                    sXml += "<SvcLvl>";
+                    sXml += "<Cd>SEPA</Cd>";
+                    sXml += "</SvcLvl>";
+                    sXml += "</PmtTpInf>";
 
 
                     ///     ReqdExctnDt
                     sQ = CALLAZA_m_DateToSep(sDueDate, @"-");
-                    s4 += "<ReqdExctnDt>" + sQ + "</ReqdExctnDt>";
+                    sXml += "<ReqdExctnDt>" + sQ + "</ReqdExctnDt>";
 
 
                     ///     Dbtr
-                    s4 += "<Dbtr>";
+                    sXml += "<Dbtr>";
 
 
-                    s4 += "<Nm>" + m_MsgIDPrefix + "</Nm>";
+                    sXml += "<Nm>" + m_CompanyName + "</Nm>";
 
                     if ((m_Adress1 + m_Adress2 + m_Adress3) != "")
                     {
-                        s4 += "<PstlAdr>";
-                        s4 += "<Ctry>" + m_Country + "</Ctry>";
+                        sXml += "<PstlAdr>";
+                        sXml += "<Ctry>" + m_Country + "</Ctry>";
                         if (m_Adress1 != "")
                         {
-                            s4 += "<AdrLine>" + m_Adress1 + "</AdrLine>";
+                            sXml += "<AdrLine>" + m_Adress1 + "</AdrLine>";
                         }
                         if (m_Adress2 != "")
                         {
-                            s4 += "<AdrLine>" + m_Adress2 + "</AdrLine>";
+                            sXml += "<AdrLine>" + m_Adress2 + "</AdrLine>";
                         }
-                        s4 += "</PstlAdr>";
+                        sXml += "</PstlAdr>";
                     }
 
-                    s4 += "</Dbtr>";
+                    sXml += "</Dbtr>";
 
 
                     ///     DbtrAcct
-                    s4 += "<DbtrAcct>";
+                    sXml += "<DbtrAcct>";
 
-                    s4 += "<Id>";
+                    sXml += "<Id>";
 
                     sQ = oMyBankInfo["iban"].ToString().Replace(" ", "");
 
-                    s4 += "<IBAN>" + sQ + "</IBAN>";
-                    s4 += "</Id>";
+                    sXml += "<IBAN>" + sQ + "</IBAN>";
+                    sXml += "</Id>";
 
 
                     sQ = "EUR";
-                    s4 += "<Ccy>" + sQ + "</Ccy>";
-                    s4 += "</DbtrAcct>";
+                    sXml += "<Ccy>" + sQ + "</Ccy>";
+                    sXml += "</DbtrAcct>";
 
 
                     ///     DbtrAgt
-                    s4 += "<DbtrAgt>";
-                    s4 += "<FinInstnId>";
+                    sXml += "<DbtrAgt>";
+                    sXml += "<FinInstnId>";
 
                     sQ = oMyBankInfo["swift"].ToString();
 
-                    s4 += "<BIC>" + sQ + "</BIC>";
-                    s4 += "</FinInstnId>";
+                    sXml += "<BIC>" + sQ + "</BIC>";
+                    sXml += "</FinInstnId>";
 
 
-                    s4 += "</DbtrAgt>";
+                    sXml += "</DbtrAgt>";
 
                     // ChrgBr is set once for the whole group, so the rows' Charges column is not
                     // used in this variant.
                     sQ = "SLEV";
-                    s4 += "<ChrgBr>" + sQ + "</ChrgBr>";
+                    sXml += "<ChrgBr>" + sQ + "</ChrgBr>";
                     
 
-                    s4 += sTxInf;
+                    sXml += sTxInf;
 
-                    s4 += "</PmtInf>";
+                    sXml += "</PmtInf>";
 
-                    s1 += s4;
+                    sPmtInfXml += sXml;
 
                 } // foreach (DataRow drDataRow1 in oaRecords_Sepa.Rows)
 
                 // Setting InnerXml parses the built text. Malformed markup throws an XmlException
                 // here, before any file exists, and the batch is then deleted.
-                xmlDocFragment3.InnerXml = s1;
+                xmlDocFragment3.InnerXml = sPmtInfXml;
 
-                s4 = "<CstmrCdtTrfInitn>";
+                sXml = "<CstmrCdtTrfInitn>";
 
-                s4 += xmlDocFragment2.InnerXml;
+                sXml += xmlDocFragment2.InnerXml;
 
-                s4 += xmlDocFragment3.InnerXml;
+                sXml += xmlDocFragment3.InnerXml;
 
-                s4 += "</CstmrCdtTrfInitn>";
+                sXml += "</CstmrCdtTrfInitn>";
 
 
-                xmlDocFragment1.InnerXml = s4;
+                xmlDocFragment1.InnerXml = sXml;
                 xmlRoot.InnerXml = xmlDocFragment1.InnerXml;
 
                 // The file is created only at this point, so a failure earlier leaves writer null
